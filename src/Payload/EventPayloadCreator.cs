@@ -1,0 +1,94 @@
+using IXVEVO.TouchpointAnalyticsClient.Commons.LogWrapper;
+using IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting;
+using IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner;
+using IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties;
+using IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Providers;
+using IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Utils;
+using System;
+
+
+namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Payload
+{
+    /// <summary>
+    /// Sends device and settings payloads to TM. When it cannot connect, it starts a one-minute
+    /// retry timer and reports failure so the caller can save the event.
+    /// </summary>
+    public class EventPayloadCreator
+    {
+        private static readonly ILog LOG = LogManager.GetLogger(typeof(EventPayloadCreator));
+
+        public static bool GeneratePayload(PnPDeviceDataClass payloadData)
+        {
+            try
+            {
+                LOG.Info("GeneratePayload(): Begin.");
+
+                LOG.Warn($"Payload {payloadData} ");
+
+                if (!TechPulsePipeClientRunner.IsRunning())
+                {
+                    //If connection failed
+                    if (TechPulsePipeClientRunner.GenerateConnectionForEvent().ToString() != AnalyticsResult.Success.ToString())
+                    {
+                        // A new ConnectionTimer is created on every failed connect, so several
+                        // one-minute retry timers can run at once, each resending the saved
+                        // events.
+                        ConnectionTimer timer = new ConnectionTimer();
+                        timer.StartTimer();
+                        return false;
+                    }
+                }
+                //process pending
+                return TechPulsePipeClientRunner.SendEvent(payloadData);
+
+            }
+            catch (Exception ex)
+            {
+                LOG.Error("Error during Generate Paylaod _ISettingsTracker. Error Message: " + ex.ToString());
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// When baseline is disabled it returns true, so the caller treats it as sent and saves
+        /// nothing for retry.
+        /// </summary>
+        public static bool GeneratePayload(SettingTracker _ISettingsTracker)
+        {
+            try
+            {
+                if (!Properties.SliceLoader.IsBaseineEnable())
+                {
+                    LOG.Warn("Baseline is not enabled. Please update the Config if required.");
+                    return true;
+                }
+
+                LOG.Info("GeneratePayload(_ISettingsTracker): Begin.");
+
+                if (!TechPulsePipeClientRunner.IsRunning())
+                {
+                    //If connection failed
+                    if (TechPulsePipeClientRunner.GenerateConnectionForEvent().ToString() != AnalyticsResult.Success.ToString())
+                    {
+                        ConnectionTimer timer = new ConnectionTimer();
+                        timer.StartTimer();
+                        return false;
+                    }
+                }
+
+                //process pending
+                return TechPulsePipeClientRunner.SendEvent(_ISettingsTracker);
+
+            }
+            catch (Exception ex)
+            {
+                LOG.Error("Error during Generate Payoad _ISettingsTracker. Error Message: " + ex.ToString());
+            }
+
+            return false;
+        }
+
+
+    }
+}
