@@ -153,7 +153,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.EventProcessing
 
         /// <summary>
         /// Converts one WMI device event into a payload and sends it, saving it to file when the
-        /// send fails. Returns true once handled, including skipped Unknown types, and false when
+        /// send fails. Returns true once handled, including skipped NotListed types, and false when
         /// the device is the root-null ID or an exception occurs.
         /// </summary>
         public bool ProcessWMIResult(ManagementBaseObject device, PeripheralStatus status, PeripheralType PType)
@@ -223,7 +223,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.EventProcessing
                     }
 
                     //If the Peripheral type is not defined in the Client Library, we skip to process and simply return.
-                    if (_PnPDeviceCLass.PeripheralType == (int)PeripheralType.Unknown)
+                    if (_PnPDeviceCLass.PeripheralType == (int)PeripheralType.NotListed)
                     {
                         LOG.Warn("peripheral Skipped: " + _PnPDeviceCLass.DeviceName + " as not listed");
                         return true;

@@ -513,7 +513,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         {
             try
             {
-                List<string> supportedIDs = PeripheralInfo._supportedIDs("CaaS.CenterOfRoomDisplay.HardwareID");
+                List<string> supportedIDs = PeripheralInfo._supportedIDs("CaaS.CenterOfRoomDisplay.HardwareID").ToList();
                 foreach (string id in supportedIDs)
                 {
                     if (HWID == id)

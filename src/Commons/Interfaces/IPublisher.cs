@@ -1,0 +1,7 @@
+namespace IXVEVO.TouchpointAnalyticsClient.Commons.Interfaces
+{
+    public interface IPublisher<T>
+    {
+        string Name { get; }
+    }
+}

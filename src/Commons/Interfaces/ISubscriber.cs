@@ -1,0 +1,7 @@
+namespace IXVEVO.TouchpointAnalyticsClient.Commons.Interfaces
+{
+    public interface ISubscriber<T>
+    {
+        void Notified(IPublisher<T> publisher);
+    }
+}
