@@ -71,7 +71,7 @@ namespace System.Management
 
         private void Watch(List<ManagementObject> previous, CancellationToken token)
         {
-            while (!token.WaitHandle.WaitOne(_within))
+            while (!token.WaitHandle.WaitOne(UntilNextPoll()))
             {
                 List<ManagementObject> current;
                 try
@@ -95,6 +95,16 @@ namespace System.Management
                 }
                 previous = current;
             }
+        }
+
+        /// <summary>
+        /// Polls fall on the multiples of WITHIN, so watchers with the same WITHIN see the same
+        /// states of the repository.
+        /// </summary>
+        private TimeSpan UntilNextPoll()
+        {
+            var within = (long)_within.TotalMilliseconds;
+            return TimeSpan.FromMilliseconds(within - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() % within);
         }
 
         /// <summary>
