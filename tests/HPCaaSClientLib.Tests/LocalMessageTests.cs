@@ -26,6 +26,19 @@ namespace HPCaaSClientLib.Tests
 
             Assert.True(TMAgentLocalMessage.IsLocalMessage(wire.ToString(), out var parsed));
             Assert.Equal("Event", parsed.Class);
+
+            var settings = JObject.Parse(new global::HPCaaSClientLib.Code.Models.MTR.MTRSettingsTab { audioCaptureCommunicationsDevice = "Mic" }.ToJson());
+            Assert.True((bool)settings["teamsMeetingsEnabled"]);
+            Assert.Equal("Mic", (string)settings["audioCaptureCommunicationsDevice"]);
+        }
+
+        [Fact]
+        public void NullAndNonObjectsAreNotLocalMessages()
+        {
+            Assert.False(TMAgentLocalMessage.IsLocalMessage("null", out var none));
+            Assert.Null(none);
+            Assert.False(TMAgentLocalMessage.IsLocalMessage("[1,2]", out var array));
+            Assert.Null(array);
         }
     }
 }
