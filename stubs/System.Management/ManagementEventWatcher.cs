@@ -28,6 +28,8 @@ namespace System.Management
         private readonly string _eventClass;
         private readonly string _className;
         private readonly TimeSpan _within;
+        private static readonly Dictionary<(string, long), List<ManagementObject>> Polls =
+            new Dictionary<(string, long), List<ManagementObject>>();
         private readonly object _sync = new object();
         private CancellationTokenSource _cancel;
 
@@ -55,8 +57,9 @@ namespace System.Management
                 }
                 _cancel = new CancellationTokenSource();
                 var token = _cancel.Token;
-                var previous = WmiRepository.GetInstances(_className);
-                Task.Run(() => Watch(previous, token));
+                var tick = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / Within;
+                var previous = Poll(tick);
+                Task.Run(() => Watch(tick, previous, token));
             }
         }
 
@@ -69,14 +72,14 @@ namespace System.Management
             }
         }
 
-        private void Watch(List<ManagementObject> previous, CancellationToken token)
+        private void Watch(long tick, List<ManagementObject> previous, CancellationToken token)
         {
-            while (!token.WaitHandle.WaitOne(UntilNextPoll()))
+            while (!token.WaitHandle.WaitOne(TimeSpan.FromMilliseconds(Math.Max(0, ++tick * Within - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()))))
             {
                 List<ManagementObject> current;
                 try
                 {
-                    current = WmiRepository.GetInstances(_className);
+                    current = Poll(tick);
                 }
                 catch (Exception)
                 {
@@ -97,14 +100,28 @@ namespace System.Management
             }
         }
 
+        private long Within => (long)_within.TotalMilliseconds;
+
         /// <summary>
-        /// Polls fall on the multiples of WITHIN, so watchers with the same WITHIN see the same
-        /// states of the repository.
+        /// Polls fall on the multiples of WITHIN, and the watchers of a class with the same WITHIN
+        /// share one reading of the repository a poll, as WMI's poll serves all its consumers.
         /// </summary>
-        private TimeSpan UntilNextPoll()
+        private List<ManagementObject> Poll(long tick)
         {
-            var within = (long)_within.TotalMilliseconds;
-            return TimeSpan.FromMilliseconds(within - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() % within);
+            var key = (Environment.GetEnvironmentVariable("WMI_REPOSITORY") + "|" + _className.ToLowerInvariant() + "|" + Within, tick);
+            lock (Polls)
+            {
+                if (!Polls.TryGetValue(key, out var instances))
+                {
+                    instances = WmiRepository.GetInstances(_className);
+                    foreach (var old in Polls.Keys.Where(k => k.Item2 < tick - 2).ToList())
+                    {
+                        Polls.Remove(old);
+                    }
+                    Polls[key] = instances;
+                }
+                return instances;
+            }
         }
 
         /// <summary>
