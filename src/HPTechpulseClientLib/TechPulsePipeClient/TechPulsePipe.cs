@@ -18,7 +18,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPTechpulseClientLib.TechPulsePipeCli
         internal NamedPipeClientStream Stream { get; }
 
         /// <summary>
-        /// Cleared as soon as the agent closes the pipe or a write fails.
+        /// Set as soon as the agent closes the pipe or a write fails.
         /// </summary>
         internal bool Broken { get; set; }
 

@@ -115,7 +115,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPTechpulseClientLib.TechPulsePipeCli
             {
                 lock (_writeMutex)
                 {
-                    _writer.WriteLine(text.Replace("\r", "\\r").Replace("\n", "\\n"));
+                    _writer.WriteLine(text);
                 }
                 return true;
             }
