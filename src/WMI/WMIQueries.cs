@@ -115,7 +115,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
         /// doubled again; for example, a'b\c becomes a\'b\\c. Null and empty strings are returned
         /// unchanged.
         /// </summary>
-        private static string EscapeWqlString(string value)
+        internal static string EscapeWqlString(string value)
         {
             if (string.IsNullOrEmpty(value))
                 return value;

@@ -27,7 +27,7 @@ namespace System.Management
     {
         private readonly string _eventClass;
         private readonly string _className;
-        private readonly TimeSpan _within;
+        private readonly long _withinMs;
         private static readonly Dictionary<(string, long), List<ManagementObject>> Polls =
             new Dictionary<(string, long), List<ManagementObject>>();
         private readonly object _sync = new object();
@@ -44,7 +44,7 @@ namespace System.Management
             var match = WmiRepository.ParseEventQuery(query);
             _eventClass = match.Groups["event"].Value;
             _className = match.Groups["class"].Value;
-            _within = TimeSpan.FromSeconds(int.Parse(match.Groups["within"].Value));
+            _withinMs = 1000L * int.Parse(match.Groups["within"].Value);
         }
 
         public void Start()
@@ -57,7 +57,7 @@ namespace System.Management
                 }
                 _cancel = new CancellationTokenSource();
                 var token = _cancel.Token;
-                var tick = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / Within;
+                var tick = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / _withinMs;
                 var previous = Poll(tick);
                 Task.Run(() => Watch(tick, previous, token));
             }
@@ -74,7 +74,7 @@ namespace System.Management
 
         private void Watch(long tick, List<ManagementObject> previous, CancellationToken token)
         {
-            while (!token.WaitHandle.WaitOne(TimeSpan.FromMilliseconds(Math.Max(0, ++tick * Within - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()))))
+            while (!token.WaitHandle.WaitOne(TimeSpan.FromMilliseconds(Math.Max(0, ++tick * _withinMs - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()))))
             {
                 List<ManagementObject> current;
                 try
@@ -100,15 +100,13 @@ namespace System.Management
             }
         }
 
-        private long Within => (long)_within.TotalMilliseconds;
-
         /// <summary>
         /// Polls fall on the multiples of WITHIN, and the watchers of a class with the same WITHIN
         /// share one reading of the repository a poll, as WMI's poll serves all its consumers.
         /// </summary>
         private List<ManagementObject> Poll(long tick)
         {
-            var key = (Environment.GetEnvironmentVariable("WMI_REPOSITORY") + "|" + _className.ToLowerInvariant() + "|" + Within, tick);
+            var key = (Environment.GetEnvironmentVariable("WMI_REPOSITORY") + "|" + _className.ToLowerInvariant() + "|" + _withinMs, tick);
             lock (Polls)
             {
                 if (!Polls.TryGetValue(key, out var instances))

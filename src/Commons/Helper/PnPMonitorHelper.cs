@@ -6,6 +6,7 @@ using System.Management;
 using IXVEVO.TouchpointAnalyticsClient.Commons.LogWrapper;
 using IXVEVO.TouchpointAnalyticsClient.Commons.Objects;
 using IXVEVO.TouchpointAnalyticsClient.Commons.Properties;
+using IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI;
 
 namespace IXVEVO.TouchpointAnalyticsClient.Commons.Helper
 {
@@ -112,7 +113,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Commons.Helper
             var result = new Dictionary<string, object>();
             var deviceId = device.GetPropertyValue("DeviceID")?.ToString() ?? string.Empty;
             var query = new ProviderDataQuery("SELECT * FROM Win32_PnPEntity WHERE DeviceID = '"
-                                              + deviceId.Replace("\\", "\\\\").Replace("'", "\\'") + "'");
+                                              + WMIQueries.EscapeWqlString(deviceId) + "'");
             if (!query.MoveNext())
             {
                 return result;
