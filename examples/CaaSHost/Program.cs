@@ -1,6 +1,6 @@
 // Does the host service's part for the plug-in, and no more: logs to the console, loads and
-// starts the orchestrator, hands it the collection policy, and stops it on Enter or at the end of
-// the input.
+// starts the orchestrator, hands it the collection policy again at each line of input (Enter), and
+// stops it at the end of the input (Ctrl-D).
 using System;
 using System.Reflection;
 using IXVEVO.TouchpointAnalyticsClient.Commons.Helper.Resolver;
@@ -25,9 +25,11 @@ namespace CaaSHost
             IServiceMonitorOrchestrator service = orchestrator;
             service.Load();
             service.Start();
-            orchestrator.Notified(new ProviderConfigResolverPublisher());
-
-            Console.ReadLine();
+            do
+            {
+                orchestrator.Notified(new ProviderConfigResolverPublisher());
+            }
+            while (Console.ReadLine() != null);
             service.Stop();
         }
     }

@@ -144,8 +144,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
         }
 
         /// <summary>
-        /// Stops the watchers but leaves the fields set, so a later RegisterWmiWatcher will not
-        /// create or restart them.
+        /// Stops the watchers and clears their fields, so a later RegisterWmiWatcher creates and
+        /// starts them again.
         /// </summary>
         public void UnRegisterWmiWatcher()
         {
@@ -155,6 +155,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
                 try
                 {
                     _deviceAddedWatcher?.StopEvent();
+                    _deviceAddedWatcher = null;
                 }
                 catch (Exception ex)
                 {
@@ -164,6 +165,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
                 try
                 {
                     _deviceRemovedWatcher?.StopEvent();
+                    _deviceRemovedWatcher = null;
                 }
                 catch (Exception ex)
                 {
@@ -173,6 +175,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
                 try
                 {
                     _deviceModifiedWatcher?.StopEvent();
+                    _deviceModifiedWatcher = null;
                 }
                 catch (Exception ex)
                 {

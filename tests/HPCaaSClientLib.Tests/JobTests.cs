@@ -67,6 +67,22 @@ namespace HPCaaSClientLib.Tests
                 env.Configure(new { available = (bool?)null });
                 orchestrator.Notified(new ProviderConfigResolverPublisher());
                 Assert.False(PeripheralsChangeEvent.confTimer.bBaselineTimerON);
+
+                env.Configure(null);
+                orchestrator.Notified(new ProviderConfigResolverPublisher());
+                try
+                {
+                    var microphone = (JObject)env.Device(Microphone).DeepClone();
+                    microphone["DeviceID"] = @"SWD\MMDEVAPI\{0.0.1.00000000}.{usb-mic}";
+                    ((JArray)env.Wmi["Win32_PnPEntity"]).Add(microphone);
+                    env.SaveWmi();
+                    Assert.NotNull(agent.WaitForEvent("CaaSEvent", e => (string)e["Detected"] == "detected"));
+                }
+                finally
+                {
+                    env.Configure(new { available = (bool?)null });
+                    orchestrator.Notified(new ProviderConfigResolverPublisher());
+                }
             }
         }
 
