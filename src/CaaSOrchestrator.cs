@@ -167,8 +167,9 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib
                         LOG.Debug($"[{publisher?.Name}] is not type of '{nameof(ProviderConfigResolverPublisher)}'");
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    LOG.Error("Error during Notified(). Error Message: " + ex.ToString());
                 }
             }
         }

@@ -10,12 +10,13 @@ using System;
 namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Payload
 {
     /// <summary>
-    /// Sends device and settings payloads to TM. When it cannot connect, it starts a one-minute
-    /// retry timer and reports failure so the caller can save the event.
+    /// Sends device and settings payloads to TM. When it cannot connect, it starts its single
+    /// one-minute retry timer and reports failure so the caller can save the event.
     /// </summary>
     public class EventPayloadCreator
     {
         private static readonly ILog LOG = LogManager.GetLogger(typeof(EventPayloadCreator));
+        private static readonly ConnectionTimer _retryTimer = new ConnectionTimer();
 
         public static bool GeneratePayload(PnPDeviceDataClass payloadData)
         {
@@ -30,11 +31,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Payload
                     //If connection failed
                     if (TechPulsePipeClientRunner.GenerateConnectionForEvent().ToString() != AnalyticsResult.Success.ToString())
                     {
-                        // A new ConnectionTimer is created on every failed connect, so several
-                        // one-minute retry timers can run at once, each resending the saved
-                        // events.
-                        ConnectionTimer timer = new ConnectionTimer();
-                        timer.StartTimer();
+                        _retryTimer.StartTimer();
                         return false;
                     }
                 }
@@ -71,8 +68,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Payload
                     //If connection failed
                     if (TechPulsePipeClientRunner.GenerateConnectionForEvent().ToString() != AnalyticsResult.Success.ToString())
                     {
-                        ConnectionTimer timer = new ConnectionTimer();
-                        timer.StartTimer();
+                        _retryTimer.StartTimer();
                         return false;
                     }
                 }

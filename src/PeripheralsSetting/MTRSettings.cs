@@ -765,7 +765,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         /// Equality includes DateTime and the status fields, so a device whose status changed is no
         /// longer equal to its earlier record.
         /// </summary>
-        protected bool Equals(PeripheralPNPData other)
+        protected bool Equals(ConferenceMicrophone other)
         {
             return string.Equals(Detected, other.Detected) &&
                    string.Equals(DeviceName, other.DeviceName) &&
@@ -793,7 +793,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 return false;
             }
 
-            return Equals((PeripheralPNPData)obj);
+            return Equals((ConferenceMicrophone)obj);
         }
 
         /// <summary>

@@ -157,7 +157,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         public List<string> GetConnectedMicrophones()
         {
             var microPhoneList = new List<string>();
-            microPhoneList.AddRange(SliceLoader._SupportedMonitorNames());
+            microPhoneList.AddRange(WMIQueryProcess.GetPeripheralData(microPhoneList, PeripheralType.Microphone, BaselineType.UC.ToString()).ConvertAll(data => data.DeviceName));
             return microPhoneList;
         }
         /// <summary>

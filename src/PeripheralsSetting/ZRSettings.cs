@@ -54,7 +54,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
             // the requested kind. For a console, only supported monitors are kept.
             FetchedData = WMIQueryProcess.GetPeripheralData(UpdatedList, type, BaselineType.ZR.ToString());
 
-            if (FetchedData != null || FetchedData.Count > 0)
+            if (FetchedData != null && FetchedData.Count > 0)
             {
 
                 // PeripheralType.NotListed has no case, so its results are dropped.

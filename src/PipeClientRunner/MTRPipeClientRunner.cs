@@ -114,10 +114,10 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
                 {
                     try
                     {
-                        if (Connect_to_MTRNamedPipe() == false)
+                        if (Connect_to_MTRNamedPipe() == true)
                         {
-                            // Reached only when the connect attempt returned false. It then relies
-                            // on a subscribe reply stored by an earlier call.
+                            // Reached when the connect attempt registered and subscribed; this
+                            // checks the subscribe reply it stored.
                             if (_SubscribeResponse.response.Responsestatus == MTRResponseSuccess)
                             {
                                 bIsMTRConnected = true;
@@ -145,7 +145,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
                                 LOG.Warn("Failure during Subscribe to MTR using NamedPipe. Return Value:" + _SubscribeResponse.response.Responsestatus + " \n Reading all PNP entities.");
                         }
                         else
-                            bIsMTRConnected = true;
+                            return Response.Error;
                     }
                     catch (Exception exception)
                     {
@@ -169,15 +169,15 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
                 LOG.Error("Error during connecting to MTR using NamedPipe. Error Message: " + exception.Message + exception.StackTrace + exception.InnerException);
                 return Response.Error;
             }
-            // Also reached after failure branches that only log a warning, so Success here does
-            // not prove a subscription.
-            return Response.Success;
+            // Also reached after failure branches that only log a warning, so the stored subscribe
+            // reply decides.
+            return _SubscribeResponse.response.Responsestatus == MTRResponseSuccess ? Response.Success : Response.Error;
         }
 
         /// <summary>
-        /// Re-subscribes on an open pipe. Returns false only when the first Subscribe status is
-        /// neither Success nor AlreadySubscribe, or when the trailing Unsubscribe does not report
-        /// Success.
+        /// Re-subscribes on an open pipe. Returns false when the first Subscribe status is neither
+        /// Success nor AlreadySubscribe, when the trailing Unsubscribe does not report Success, or
+        /// when an exception occurs.
         /// </summary>
         public static bool RefreshtheMTRConnection()
         {
@@ -227,27 +227,25 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
                 LOG.Warn("Exception Error during RefreshtheMTRConnection. Return Value:" + exception.Message);
             }
             LOG.Info("RefreshtheMTRConnection : End");
-            // Exceptions are logged and still return true, so callers never see a thrown failure
-            // from here.
-            return true;
+            // Exceptions are logged and return false, so callers never see a thrown failure from
+            // here.
+            return false;
         }
 
         /// <summary>
-        /// Every outcome of MTRNamedPipe_ConnectionStatus, including Error, maps to Success. Error
-        /// is returned only if it throws.
+        /// Returns the outcome of MTRNamedPipe_ConnectionStatus, or Error if it throws.
         /// </summary>
         public static Response GenerateMTRConnectionForEvent()
         {
             LOG.Info("GenerateConnectionForEvent:  Begin()");
             try
             {
-                MTRNamedPipe_ConnectionStatus();
+                return MTRNamedPipe_ConnectionStatus();
             }
             catch (Exception)
             {
                 return Response.Error;
             }
-            return Response.Success;
         }
 
         /// <summary>
@@ -265,12 +263,13 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
                 }
                 else
                 {
-                    //pipe must dispose so that garbage collected and handle closed.
-                    using (MTRpipeClient = new NamedPipeClientStream(
+                    //the previous pipe must dispose so that garbage collected and handle closed.
+                    MTRpipeClient.Dispose();
+                    MTRpipeClient = new NamedPipeClientStream(
                                     ".",
                                     MTRNamedPipeServerName,
                                     PipeDirection.InOut,
-                                    PipeOptions.WriteThrough | PipeOptions.Asynchronous))
+                                    PipeOptions.WriteThrough | PipeOptions.Asynchronous);
                     {
                         LOG.Warn("Connect_to_MTRNamedPipe MTR Named pipe - Attempting to connect to pipe... ");
                         // A new handler is added on every connect attempt, so handlers build up
@@ -296,8 +295,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
                             MTRWriter = new StreamWriter(MTRpipeClient);
                             LOG.Info("Connection successful register the device with MTR now.");
 
-                            // Register must precede Subscribe on a new connection. Both run while
-                            // the stream is still inside the using block.
+                            // Register must precede Subscribe on a new connection. The stream
+                            // stays open for later refresh and unsubscribe calls.
                             RegisterMTR_NamedPipe(MTRpipeClient, MTRWriter);
                             SubscribeMTR_NamedPipe(MTRpipeClient, MTRWriter);
                             LOG.Info("Register and Subscribe done.");
@@ -314,6 +313,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
             catch (Exception)
             {
                 LOG.Warn("Exception while connectiong to MTR {}.");
+                MTRpipeClient.Dispose();
                 return false;
             }
         }

@@ -40,9 +40,10 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
                 LOG.Debug("Connecting to Techpulse pipe client ");
                 LOG.Debug(string.Format("Techpulse namepipe is connected..?? :: [{0}]", _techPulsePipeClient?.Pipe?.IsConnected ?? false));
                 // A missing client or pipe counts as disconnected. A new client replaces the old
-                // one without closing it first.
+                // one after closing its pipe.
                 if (!Convert.ToBoolean(_techPulsePipeClient?.Pipe?.IsConnected))
                 {
+                    _techPulsePipeClient?.Pipe?.Stream.Dispose();
                     _techPulsePipeClient = new TechPulsePipeClient(
                         TMAgentLocalMessage.CaaSClientName,
                         _serverPipeName,

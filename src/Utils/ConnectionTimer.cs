@@ -49,8 +49,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Utils
         }
 
         /// <summary>
-        /// Each call subscribes OnTimer again, so calling this twice on one instance makes every
-        /// tick run OnTimer twice.
+        /// Calling it again on one instance restarts the same timer, with OnTimer attached once.
         /// </summary>
         public void StartTimer()
         {
@@ -134,8 +133,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Utils
             {
                 LOG.Info("SetTimerForJobTriggerInterval(): Begin.");
 
-                // The handler is added with +=, never removed, so repeated setup on the same
-                // instance stacks handlers.
+                // Remove before add, so repeated setup on the same instance keeps one handler.
+                _timer.Elapsed -= new ElapsedEventHandler(OnTimer);
                 _timer.Elapsed += new ElapsedEventHandler(OnTimer);
                 // Interval is in milliseconds: 60000 ms is one minute between retries.
                 _timer.Interval = 60000;

@@ -265,8 +265,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
                 if (pendingRealtimeEvents.Count > 0) EventProcessor.FailureHandle(pendingRealtimeEvents);
                 //Clean up old CaaSEvents folder
                 CaaSProviderUtil.CleanUpOldCaaSFolder();
-            } catch (Exception) {
-
+            } catch (Exception ex) {
+                LOG.Error("Error during Start(). Error Message: " + ex.ToString());
             }
 
         }

@@ -89,7 +89,7 @@ namespace HPCaaSClientLib.Tests
         [Fact]
         public void StartSendsTheBaselineOfTheRoom()
         {
-            using (new TestEnvironment())
+            using (var env = new TestEnvironment())
             using (new PipeListener(PipeListener.RoomAgentPipe))
             using (var agent = new PipeListener())
             {
@@ -103,6 +103,12 @@ namespace HPCaaSClientLib.Tests
                 Assert.Equal(new[] { Camera }, Names(baseline, "4"));
                 Assert.Equal(new[] { Display }, Names(baseline, "5"));
                 Assert.Contains("\"class\":\"SignIn\"", agent.Received.First());
+
+                // A room agent link whose subscribe reply was lost: Start stops, and says why.
+                var log = env.CaptureLog();
+                MTRPipeClientRunner.bIsMTRConnected = true;
+                new PeripheralsChangeEvent().Start();
+                Assert.Contains(log.GetEvents(), e => e.Level == log4net.Core.Level.Error && e.LoggerName.EndsWith(nameof(PeripheralsChangeEvent)));
             }
         }
 
@@ -154,13 +160,17 @@ namespace HPCaaSClientLib.Tests
         {
             using (var env = new TestEnvironment())
             {
+                var log = env.CaptureLog();
                 Assert.True(new EventProcessor().ProcessWMIResult(Instance(Microphone), PeripheralStatus.detected, PeripheralType.Microphone));
+                Assert.True(new EventProcessor().ProcessWMIResult(Instance(Speaker), PeripheralStatus.detected, PeripheralType.Speaker));
                 Assert.Contains(Microphone, env.SavedEntries);
 
                 using (var agent = new PipeListener())
                 {
                     Assert.NotNull(agent.WaitForEvent("CaaSEvent", e => (string)e["DeviceName"] == Microphone, 90));
                     Assert.True(Eventually(() => !env.SavedEntries.Contains(Microphone)));
+                    // One retry timer, however many sends failed.
+                    Assert.False(Eventually(() => log.GetEvents().Count(e => e.RenderedMessage == "OnTimer(): Begin.") > 1, 5));
                 }
             }
         }
@@ -177,6 +187,7 @@ namespace HPCaaSClientLib.Tests
                 Assert.Equal(new[] { Speaker }, uc._DefaultSpeaker.Select(d => d.DeviceName));
                 Assert.Equal(new[] { Camera }, uc._ContentCamera.Select(d => d.DeviceName));
                 Assert.Equal(new[] { Display }, uc._CenterOfRoomConsole.Select(d => d.DeviceName));
+                Assert.Equal(new[] { Microphone }, factory.GetConnectedMicrophones());
 
                 var mtr = factory.CreateSettingsTracker(BaselineType.MTR);
                 Assert.True(factory.UpdateBaseline(new global::HPCaaSClientLib.Code.Models.MTR.MTRSettingsTab
@@ -189,6 +200,7 @@ namespace HPCaaSClientLib.Tests
                 Assert.Equal("missing", mtr._DefaultSpeaker.Single(d => d.DeviceName == "Speakers (Unplugged)").Detected);
                 Assert.Empty(mtr._ConferenceSpeaker);
                 Assert.Equal(new[] { Camera }, mtr._ContentCamera.Select(d => d.DeviceName));
+                Assert.True(new ConferenceMicrophone { DeviceName = Microphone }.Equals(new ConferenceMicrophone { DeviceName = Microphone }));
 
                 var zr = factory.CreateSettingsTracker(BaselineType.ZR);
                 zr._ConferenceMicrophone.Add(new PeripheralPNPData { DeviceName = "Earlier" });
@@ -258,6 +270,8 @@ namespace HPCaaSClientLib.Tests
                 var timer = new ConnectionTimer();
                 timer.On_MTRDeltaCheckerTimer(null, null);
                 settings.audioCaptureCommunicationsDevice = "Microphone (Unplugged)";
+                // As a refresh of the room agent link does with its new reply.
+                MTRPipeClientRunner.UpdateMTRBaseline();
                 timer.On_MTRDeltaCheckerTimer(null, null);
 
                 var resent = agent.WaitForEvent("CaaSBaseline", b => Names(b, "1").Contains("Microphone (Unplugged)"));
@@ -275,6 +289,13 @@ namespace HPCaaSClientLib.Tests
                             + "\"settings\":{\"teamsMeetingsEnabled\":true,\"audioCaptureCommunicationsDevice\":\"" + Microphone.Replace("&", "\\u0026")
                             + "\",\"audioRenderCommunicationsDevice\":\"" + Speaker + "\",\"audioRenderDefaultDevice\":\"\",\"contentCameraId\":\"\"}}}}}";
                 MTRPipeClientRunner._SubscribeResponse = JsonConvert.DeserializeObject<MTR_SubscribeResponse>(reply);
+                using (new PipeListener(PipeListener.RoomAgentPipe))
+                {
+                    // The link fails on this system, whatever an earlier reply said.
+                    Assert.Equal(Response.Error, MTRPipeClientRunner.GenerateMTRConnectionForEvent());
+                    Assert.False(MTRPipeClientRunner.bIsMTRConnected);
+                }
+                Assert.False(MTRPipeClientRunner.RefreshtheMTRConnection());
                 MTRPipeClientRunner.bIsMTRConnected = true;
 
                 MTRPipeClientRunner.UpdateMTRBaseline();

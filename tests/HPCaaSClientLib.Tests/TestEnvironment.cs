@@ -11,6 +11,8 @@ using IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner;
 using IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties;
 using IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI;
 using IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Models.TMLocalMessages;
+using log4net.Appender;
+using log4net.Config;
 using Newtonsoft.Json.Linq;
 
 namespace HPCaaSClientLib.Tests
@@ -97,6 +99,16 @@ namespace HPCaaSClientLib.Tests
             return new ManagementObjectSearcher("SELECT * FROM Win32_PnPEntity WHERE Name = '" + name + "'").Get().Single();
         }
 
+        /// <summary>
+        /// Collects what the library logs, until Dispose.
+        /// </summary>
+        public MemoryAppender CaptureLog()
+        {
+            var log = new MemoryAppender();
+            BasicConfigurator.Configure(log4net.LogManager.GetRepository(typeof(PeripheralsChangeEvent).Assembly), log);
+            return log;
+        }
+
         public static bool Eventually(Func<bool> condition, int seconds = 30)
         {
             var deadline = DateTime.UtcNow.AddSeconds(seconds);
@@ -114,6 +126,7 @@ namespace HPCaaSClientLib.Tests
         public void Dispose()
         {
             PeripheralsChangeEvent.confTimer.StopBaselineTimer();
+            log4net.LogManager.GetRepository(typeof(PeripheralsChangeEvent).Assembly).ResetConfiguration();
             Directory.Delete(_folder, true);
         }
     }
