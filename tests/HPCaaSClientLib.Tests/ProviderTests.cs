@@ -19,9 +19,9 @@ using static HPCaaSClientLib.Tests.TestEnvironment;
 namespace HPCaaSClientLib.Tests
 {
     /// <summary>
-    /// One test a job, through the library as the host and WMI drive it.
+    /// The provider end to end, through the library as the host and WMI drive it.
     /// </summary>
-    public class JobTests
+    public class ProviderTests
     {
         private static string[] Names(JObject baseline, string key)
         {
