@@ -163,7 +163,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Baseline
         /// Process the result object by applying filter conditions
         public static List<PeripheralPNPData> GetPeripheralData(List<string> MTRList, PeripheralType peripheralType, string applicationType)
         {
-            PeripheralPNPData objList;
+            PeripheralPNPData peripheralData;
             List<PeripheralPNPData> objOutputList = new List<PeripheralPNPData>();
             LOG.Debug("GetPeripheralData : Begin for "+ peripheralType.ToString());
             ProviderDataQuery objResultSet;
@@ -200,11 +200,11 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Baseline
                         // True means skip. Each rule below clears it to keep the device. Console
                         // requests start as kept for every application type, and only the monitor
                         // check further down filters them.
-                        bool isMTRDeviceList = true;
+                        bool skipDevice = true;
 
                         if (peripheralType == PeripheralType.CenterOfRoomConsole)
                         {
-                            isMTRDeviceList = false;
+                            skipDevice = false;
                         }
 
                         // For MTR, a device is kept only if listed, by PnP ID for cameras and by
@@ -217,27 +217,27 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Baseline
                                 {
                                     if (devicePnpId == MTRdevice)
                                     {
-                                        isMTRDeviceList = false;
+                                        skipDevice = false;
                                         break;
                                     }
                                 }
                                 else if (deviceName == MTRdevice)
                                 {
-                                    isMTRDeviceList = false;
+                                    skipDevice = false;
                                     break;
                                 }
                             }
                         }
                         else if (applicationType == "ZR")
                         {
-                            isMTRDeviceList = false;
+                            skipDevice = false;
                         }
                         else if (deviceType == peripheralType)
                         {
-                            isMTRDeviceList = false;
+                            skipDevice = false;
                         }
 
-                        if (isMTRDeviceList) continue;
+                        if (skipDevice) continue;
                         // Read only for kept devices, since it is needed just for the console
                         // check and the record.
                         var hardwareId = EventProcessor.GetDeviceHardwareId(objResultSet.ReadStringArray("HardwareID"), false);
@@ -261,7 +261,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Baseline
                             deviceStatus = PeripheralStatus.error;
                         }
 
-                        objList = new PeripheralPNPData
+                        peripheralData = new PeripheralPNPData
                         {
                             DateTime = System.DateTime.UtcNow.ToString("yyyyMMdd'T'HHmmss"),
                             DevicePnPID = devicePnpId,
@@ -278,9 +278,9 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Baseline
                             ClassGuid = objResultSet.ReadString("ClassGuid")
                         };
 
-                        objOutputList.Add(objList);
+                        objOutputList.Add(peripheralData);
 
-                        LOG.Info("GetPeripheralData : Object collected with " + objList.DevicePnPID);
+                        LOG.Info("GetPeripheralData : Object collected with " + peripheralData.DevicePnPID);
                     }
                     catch (Exception ex)
                     {

@@ -96,8 +96,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.EventProcessing
                         string pnpclass = providerData.ReadString("PNPClass");
                         // Runs one extra WMI query per device, before filtering, to get the parent
                         // ID that type detection needs.
-                        string parendID = GetParentID(deviceID);
-                        if (PeripheralInfo.GetPeripheralType(pnpclass, deviceID, parendID) != peripheralType)
+                        string parentID = GetParentID(deviceID);
+                        if (PeripheralInfo.GetPeripheralType(pnpclass, deviceID, parentID) != peripheralType)
                             continue;
                         string hardwareID = GetDeviceHardwareId(providerData.ReadStringArray("HardwareID"));
                         LOG.Info("GetPeripheralData : Object collection for " + deviceName + " with Pnpid " + deviceID);
@@ -158,81 +158,81 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.EventProcessing
         /// </summary>
         public bool ProcessWMIResult(ManagementBaseObject device, PeripheralStatus status, PeripheralType PType)
         {
-            PnPDeviceDataClass _PnPDeviceCLass = new PnPDeviceDataClass();
+            PnPDeviceDataClass pnpDeviceData = new PnPDeviceDataClass();
 
             try
             {
                 if (CaaSConstants.PeripheralRootNull != device.GetPropertyValue("DeviceID").ToString())
                 {
-                    _PnPDeviceCLass.DateTime = DateTime.UtcNow.ToString("yyyyMMdd'T'HHmmss");
-                    _PnPDeviceCLass.DevicePnPID = device.GetPropertyValue("DeviceID")?.ToString();
-                    _PnPDeviceCLass.PeripheralType = (int)PType;
+                    pnpDeviceData.DateTime = DateTime.UtcNow.ToString("yyyyMMdd'T'HHmmss");
+                    pnpDeviceData.DevicePnPID = device.GetPropertyValue("DeviceID")?.ToString();
+                    pnpDeviceData.PeripheralType = (int)PType;
                     if (MTRPipeClientRunner.bIsMTRConnected)
                     {
-                        _PnPDeviceCLass.ApplicationType = "MTR";
+                        pnpDeviceData.ApplicationType = "MTR";
                     }
                     else
                     {
-                        _PnPDeviceCLass.ApplicationType = "UC";
+                        pnpDeviceData.ApplicationType = "UC";
                     }
 
 
-                    _PnPDeviceCLass.Manufacturer = device.GetPropertyValue("Manufacturer")?.ToString();
-                    _PnPDeviceCLass.DeviceName = device.GetPropertyValue("Name")?.ToString();
-                    _PnPDeviceCLass.DeviceService = device.GetPropertyValue("Service")?.ToString();
-                    _PnPDeviceCLass.ClassGuid = device.GetPropertyValue("ClassGuid")?.ToString();
+                    pnpDeviceData.Manufacturer = device.GetPropertyValue("Manufacturer")?.ToString();
+                    pnpDeviceData.DeviceName = device.GetPropertyValue("Name")?.ToString();
+                    pnpDeviceData.DeviceService = device.GetPropertyValue("Service")?.ToString();
+                    pnpDeviceData.ClassGuid = device.GetPropertyValue("ClassGuid")?.ToString();
                     // Convert.ToInt16(null) gives 0, so a missing error code reads as no error.
-                    _PnPDeviceCLass.DeviceConfigurationError = Convert.ToInt16(device.GetPropertyValue("ConfigManagerErrorCode"));
-                    _PnPDeviceCLass.Detected = status.ToString();
-                    _PnPDeviceCLass.DeviceStatus = device.GetPropertyValue("Status")?.ToString().ToLower();
+                    pnpDeviceData.DeviceConfigurationError = Convert.ToInt16(device.GetPropertyValue("ConfigManagerErrorCode"));
+                    pnpDeviceData.Detected = status.ToString();
+                    pnpDeviceData.DeviceStatus = device.GetPropertyValue("Status")?.ToString().ToLower();
                     var ids = (String[])device["HardwareID"];
                     // Throws when HardwareID is null or empty, and the outer catch then returns
                     // false.
-                    _PnPDeviceCLass.HardwareID = ids[0].ToString();
-                    _PnPDeviceCLass.PnPDeviceClass = device.GetPropertyValue("PnpClass")?.ToString();
-                    if (ParentIds.ContainsKey(_PnPDeviceCLass.DevicePnPID))
+                    pnpDeviceData.HardwareID = ids[0].ToString();
+                    pnpDeviceData.PnPDeviceClass = device.GetPropertyValue("PnpClass")?.ToString();
+                    if (ParentIds.ContainsKey(pnpDeviceData.DevicePnPID))
                     {
-                        _PnPDeviceCLass.ParentPnPID = ParentIds[_PnPDeviceCLass.DevicePnPID];
+                        pnpDeviceData.ParentPnPID = ParentIds[pnpDeviceData.DevicePnPID];
                     }
                     else
                     {
-                        _PnPDeviceCLass.ParentPnPID = GetDeviceProperty(device, _parentPropertyKey);
+                        pnpDeviceData.ParentPnPID = GetDeviceProperty(device, _parentPropertyKey);
 
                         //Added this code to handle missing parentID - Without common pattern of missing of parentID, can't selectively integrate this logic.
-                        if (status == PeripheralStatus.detected || _PnPDeviceCLass.DeviceConfigurationError == 0)
+                        if (status == PeripheralStatus.detected || pnpDeviceData.DeviceConfigurationError == 0)
                         {
                             if (_captured == null)
                             {
                                 _captured = new List<PnPDeviceDataClass>();
                             }
-                            _captured.Add(_PnPDeviceCLass);
+                            _captured.Add(pnpDeviceData);
                         }
 
-                        if (_PnPDeviceCLass.ParentPnPID.Length == 0)
+                        if (pnpDeviceData.ParentPnPID.Length == 0)
                         {
                             // An empty parent is not cached, so the next event for this device
                             // queries WMI again.
-                            _PnPDeviceCLass.ParentPnPID = GetMissingParent(_PnPDeviceCLass.DevicePnPID);
+                            pnpDeviceData.ParentPnPID = GetMissingParent(pnpDeviceData.DevicePnPID);
                         }
                         else
                         {
                             // Only reached when the key is missing, so Add cannot hit a duplicate
                             // on one thread.
-                            ParentIds.Add(_PnPDeviceCLass.DevicePnPID, _PnPDeviceCLass.ParentPnPID);
+                            ParentIds.Add(pnpDeviceData.DevicePnPID, pnpDeviceData.ParentPnPID);
                         }
                     }
 
                     //If the Peripheral type is not defined in the Client Library, we skip to process and simply return.
-                    if (_PnPDeviceCLass.PeripheralType == (int)PeripheralType.NotListed)
+                    if (pnpDeviceData.PeripheralType == (int)PeripheralType.NotListed)
                     {
-                        LOG.Warn("peripheral Skipped: " + _PnPDeviceCLass.DeviceName + " as not listed");
+                        LOG.Warn("peripheral Skipped: " + pnpDeviceData.DeviceName + " as not listed");
                         return true;
                     }
 
-                    LOG.Warn($"peripheral event in process: {_PnPDeviceCLass.DeviceName} with the type {_PnPDeviceCLass.PeripheralType}");
+                    LOG.Warn($"peripheral event in process: {pnpDeviceData.DeviceName} with the type {pnpDeviceData.PeripheralType}");
 
                     // if sending the payload failed
-                    if (!EventPayloadCreator.GeneratePayload(_PnPDeviceCLass))
+                    if (!EventPayloadCreator.GeneratePayload(pnpDeviceData))
                     {
                         LOG.Info("SendEvent(): Begin.");
 
@@ -240,7 +240,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.EventProcessing
                         Event event1 = new Event
                         {
                             EventType = TechPulsePipeClientRunner.EVENT_TYPE_CaaS,
-                            payloadData = JsonConvert.SerializeObject(_PnPDeviceCLass),
+                            payloadData = JsonConvert.SerializeObject(pnpDeviceData),
                             service_key = "com.hp/caasIncident/v1"
                         };
 

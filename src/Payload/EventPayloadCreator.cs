@@ -51,11 +51,11 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Payload
         /// When baseline is disabled it returns true, so the caller treats it as sent and saves
         /// nothing for retry.
         /// </summary>
-        public static bool GeneratePayload(SettingTracker _ISettingsTracker)
+        public static bool GeneratePayload(SettingTracker settingsTracker)
         {
             try
             {
-                if (!Properties.SliceLoader.IsBaseineEnable())
+                if (!Properties.SliceLoader.IsBaselineEnabled())
                 {
                     LOG.Warn("Baseline is not enabled. Please update the Config if required.");
                     return true;
@@ -74,7 +74,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Payload
                 }
 
                 //process pending
-                return TechPulsePipeClientRunner.SendEvent(_ISettingsTracker);
+                return TechPulsePipeClientRunner.SendEvent(settingsTracker);
 
             }
             catch (Exception ex)

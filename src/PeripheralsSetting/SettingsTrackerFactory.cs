@@ -18,7 +18,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         /// <summary>
         /// Settings tracker access object
         /// </summary>
-        private SettingTracker _ISettingsTracker;
+        private SettingTracker _settingsTracker;
 
         /// <summary>
         /// Logger Related
@@ -42,13 +42,13 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                         // The created tracker is kept in a field that every other method here
                         // uses. This method must run before UpdateBaseline, GetBaseline or any
                         // getter, or those calls hit a null tracker.
-                        _ISettingsTracker = new MTRSettings();
+                        _settingsTracker = new MTRSettings();
                         break;
                     case BaselineType.ZR:
-                        _ISettingsTracker = new ZRSettings();
+                        _settingsTracker = new ZRSettings();
                         break;
                     case BaselineType.UC:
-                        _ISettingsTracker = new UCSettings();
+                        _settingsTracker = new UCSettings();
                         break;
                 }
             }
@@ -58,7 +58,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 LOG.Warn(Log);
             }
             LOG.Debug("Create Settings Tracker: End");
-            return _ISettingsTracker;
+            return _settingsTracker;
         }
 
 
@@ -80,16 +80,16 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 if (_Response == null)
                 {
                     LOG.Debug("Update UC Baseline -Begin");
-                    _ISettingsTracker.SetBaselineDateTime();
+                    _settingsTracker.SetBaselineDateTime();
                     LOG.Warn("MTR Connection is failed means it's UC application.");
 
 
-                    _ISettingsTracker.SetPeripherals(PeripheralType.Microphone, Peripherals);
-                    _ISettingsTracker.SetPeripherals(PeripheralType.ConfSpeaker, Peripherals);
-                    _ISettingsTracker.SetPeripherals(PeripheralType.Speaker, Peripherals);
-                    _ISettingsTracker.SetPeripherals(PeripheralType.Camera, Peripherals);
+                    _settingsTracker.SetPeripherals(PeripheralType.Microphone, Peripherals);
+                    _settingsTracker.SetPeripherals(PeripheralType.ConfSpeaker, Peripherals);
+                    _settingsTracker.SetPeripherals(PeripheralType.Speaker, Peripherals);
+                    _settingsTracker.SetPeripherals(PeripheralType.Camera, Peripherals);
                     Peripherals = GetCenterOfRoomConsoleNames();
-                    _ISettingsTracker.SetPeripherals(PeripheralType.CenterOfRoomConsole, Peripherals);
+                    _settingsTracker.SetPeripherals(PeripheralType.CenterOfRoomConsole, Peripherals);
                     return true;
                 }
 
@@ -99,7 +99,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 // The console role is set first and apart from the response, so it is refreshed
                 // even if a later field access throws.
                 Peripherals = GetCenterOfRoomConsoleNames();
-                _ISettingsTracker.SetPeripherals(PeripheralType.CenterOfRoomConsole, Peripherals);
+                _settingsTracker.SetPeripherals(PeripheralType.CenterOfRoomConsole, Peripherals);
 
                 Peripherals = new List<string>();
                 // A missing or empty setting still passes an empty list, which clears that role
@@ -108,21 +108,21 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 {
                     Peripherals.Add(_Response.audioCaptureCommunicationsDevice);
                 }
-                _ISettingsTracker.SetPeripherals(PeripheralType.Microphone, Peripherals);
+                _settingsTracker.SetPeripherals(PeripheralType.Microphone, Peripherals);
 
                 Peripherals = new List<string>();
                 if (_Response.audioRenderCommunicationsDevice != null && _Response.audioRenderCommunicationsDevice != "")
                 {
                     Peripherals.Add(_Response.audioRenderCommunicationsDevice);
                 }
-                _ISettingsTracker.SetPeripherals(PeripheralType.ConfSpeaker, Peripherals);
+                _settingsTracker.SetPeripherals(PeripheralType.ConfSpeaker, Peripherals);
 
                 Peripherals = new List<string>();
                 if (_Response.audioRenderDefaultDevice != null && _Response.audioRenderDefaultDevice != "")
                 {
                     Peripherals.Add(_Response.audioRenderDefaultDevice);
                 }
-                _ISettingsTracker.SetPeripherals(PeripheralType.Speaker, Peripherals);
+                _settingsTracker.SetPeripherals(PeripheralType.Speaker, Peripherals);
 
 
                 Peripherals = new List<string>();
@@ -136,7 +136,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 }
                 // The camera role holds contentCameraId, an id rather than a display name.
                 // IsPeripheralListed therefore matches cameras against DevicePnPID.
-                _ISettingsTracker.SetPeripherals(PeripheralType.Camera, Peripherals);
+                _settingsTracker.SetPeripherals(PeripheralType.Camera, Peripherals);
 
             }
             catch (Exception e)
@@ -190,7 +190,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
             {
                 // The tracker is returned even when stamping the time fails. It is null if
                 // CreateSettingsTracker has not run.
-                _ISettingsTracker.SetBaselineDateTime();
+                _settingsTracker.SetBaselineDateTime();
             }
             catch (Exception e)
             {
@@ -198,7 +198,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 LOG.Warn(Log);
             }
 
-            return _ISettingsTracker;
+            return _settingsTracker;
         }
 
         /// <summary>
@@ -208,7 +208,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         public virtual List<PeripheralPNPData> GetConferenceMicrophone()
         {
             // These getters forward to the tracker and can return null when a role was never set.
-            return _ISettingsTracker.GetConferenceMicrophone();
+            return _settingsTracker.GetConferenceMicrophone();
         }
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         /// <returns></returns>
         public virtual List<PeripheralPNPData> GetConferenceSpeaker()
         {
-            return _ISettingsTracker.GetConferenceSpeaker();
+            return _settingsTracker.GetConferenceSpeaker();
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         /// <returns></returns>
         public virtual List<PeripheralPNPData> GetDefaultSpeaker()
         {
-            return _ISettingsTracker.GetDefaultSpeaker();
+            return _settingsTracker.GetDefaultSpeaker();
         }
         /// <summary>
         /// Gets the content camera.
@@ -234,7 +234,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         /// <returns></returns>
         public virtual List<PeripheralPNPData> GetContentCamera()
         {
-            return _ISettingsTracker.GetContentCamera();
+            return _settingsTracker.GetContentCamera();
         }
         /// <summary>
         /// Gets the center of room console.
@@ -242,7 +242,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         /// <returns></returns>
         public virtual List<PeripheralPNPData> GetCenterOfRoomConsole()
         {
-            return _ISettingsTracker.GetCenterOfRoomConsole();
+            return _settingsTracker.GetCenterOfRoomConsole();
         }
 
 
@@ -250,10 +250,10 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         /// Check the peripheral is availbale in the current baseline.
         /// </summary>
         /// <param name="PeripheralName">The peripheral name.</param>
-        /// <param name="bIsDetected">The detection status.</param>
+        /// <param name="status">The detection status.</param>
         /// <param name="devicePNPId">The device PnP id.</param>
         /// <returns></returns>
-        public IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties.PeripheralType IsPeripheralListed(string PeripheralName,PeripheralStatus bIsDetected,string devicePNPId)
+        public IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties.PeripheralType IsPeripheralListed(string PeripheralName,PeripheralStatus status,string devicePNPId)
         {
             LOG.Debug("IsPeripheralLIsted -Begin");
 
@@ -262,7 +262,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 // The baseline is refreshed only for a detection event. Other statuses check
                 // against the baseline as it stands. A null response chain below throws and ends
                 // in NotListed.
-                if (bIsDetected == PeripheralStatus.detected)
+                if (status == PeripheralStatus.detected)
                 {
                     if (PipeClientRunner.MTRPipeClientRunner.bIsMTRConnected)
                     {
@@ -280,14 +280,14 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 
                 // Runs before the null check below. If no tracker exists, this throws and the
                 // catch returns NotListed.
-                _ISettingsTracker.SetBaselineDateTime();
+                _settingsTracker.SetBaselineDateTime();
 
-                LOG.Debug("IsPeripheralLIsted -List = " + Newtonsoft.Json.JsonConvert.SerializeObject(_ISettingsTracker));
+                LOG.Debug("IsPeripheralLIsted -List = " + Newtonsoft.Json.JsonConvert.SerializeObject(_settingsTracker));
 
                 List<PeripheralPNPData> list = new List<PeripheralPNPData>();
-                if (_ISettingsTracker != null)
+                if (_settingsTracker != null)
                 {
-                    list = _ISettingsTracker.GetConferenceMicrophone();
+                    list = _settingsTracker.GetConferenceMicrophone();
                     
                     // Roles are checked in a fixed order: microphone, conference speaker, default
                     // speaker, camera, console. The first match wins, so a device listed in two
@@ -302,7 +302,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                         }
                     }
                     
-                    list = _ISettingsTracker.GetConferenceSpeaker();
+                    list = _settingsTracker.GetConferenceSpeaker();
                     foreach (PeripheralPNPData data in list)
                     {
                         if (data.DeviceName == PeripheralName || data.DevicePnPID == devicePNPId)
@@ -312,7 +312,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                         }
                     }
 
-                    list = _ISettingsTracker.GetDefaultSpeaker();
+                    list = _settingsTracker.GetDefaultSpeaker();
                     foreach (PeripheralPNPData data in list)
                     {
                         if (data.DeviceName == PeripheralName || data.DevicePnPID == devicePNPId)
@@ -322,7 +322,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                         }
                     }
 
-                    list = _ISettingsTracker.GetContentCamera();
+                    list = _settingsTracker.GetContentCamera();
                     foreach (PeripheralPNPData data in list)
                     {
                         // Camera and console entries compare PeripheralName with DevicePnPID,
@@ -334,7 +334,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                         }
                     }
 
-                    list = _ISettingsTracker.GetCenterOfRoomConsole();
+                    list = _settingsTracker.GetCenterOfRoomConsole();
                     foreach (PeripheralPNPData data in list)
                     {
                         if (data.DevicePnPID == PeripheralName || data.DevicePnPID == devicePNPId)

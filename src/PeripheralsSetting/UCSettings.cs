@@ -280,7 +280,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
             // list from the getter makes the inner foreach throw, and nothing here catches it.
             List<PeripheralPNPData> _ConferenceMicrophone = GetConferenceMicrophone();
             
-            List<string> SettoNULL = new List<string>();
+            List<string> missingPeripherals = new List<string>();
             
             // Only names with no entry of the same DeviceName go to the WMI lookup. The field is
             // then replaced by that lookup's result alone.
@@ -296,10 +296,10 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 }
                 if (bAvailable == false)
                 {
-                    SettoNULL.Add(str);
+                    missingPeripherals.Add(str);
                 }
             }
-            this._ConferenceMicrophone = WMIQueryProcess.GetPeripheralData(SettoNULL, PeripheralType.Microphone, "UC");
+            this._ConferenceMicrophone = WMIQueryProcess.GetPeripheralData(missingPeripherals, PeripheralType.Microphone, "UC");
         }
 
         /// <summary>
@@ -309,7 +309,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         internal void SetConferenceSpeaker(List<string> peripheral)
         {
             List<PeripheralPNPData> _ConferenceSpeaker = GetConferenceSpeaker();
-            List<string> SettoNULL = new List<string>();
+            List<string> missingPeripherals = new List<string>();
             foreach (string str in peripheral)
             {
                 bool bAvailable = false;
@@ -322,10 +322,10 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 }
                 if (bAvailable == false)
                 {
-                    SettoNULL.Add(str);
+                    missingPeripherals.Add(str);
                 }
             }
-            this._ConferenceSpeaker = WMIQueryProcess.GetPeripheralData(SettoNULL, PeripheralType.ConfSpeaker, "UC");
+            this._ConferenceSpeaker = WMIQueryProcess.GetPeripheralData(missingPeripherals, PeripheralType.ConfSpeaker, "UC");
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         internal void SetCenterOfRoomConsole(List<string> peripheral)
         {
             List<PeripheralPNPData> _CenterOfRoomConsole = GetCenterOfRoomConsole();
-            List<string> SettoNULL = new List<string>();
+            List<string> missingPeripherals = new List<string>();
             foreach (string str in peripheral)
             {
                 bool bAvailable = false;
@@ -348,10 +348,10 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 }
                 if (bAvailable == false)
                 {
-                    SettoNULL.Add(str);
+                    missingPeripherals.Add(str);
                 }
             }
-            this._CenterOfRoomConsole = WMIQueryProcess.GetPeripheralData(SettoNULL, PeripheralType.CenterOfRoomConsole, "UC");
+            this._CenterOfRoomConsole = WMIQueryProcess.GetPeripheralData(missingPeripherals, PeripheralType.CenterOfRoomConsole, "UC");
         }
 
         /// <summary>
@@ -362,7 +362,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         {
 
             List<PeripheralPNPData> _ContentCamera = GetContentCamera();
-            List<string> SettoNULL = new List<string>();
+            List<string> missingPeripherals = new List<string>();
             foreach (string str in peripheral)
             {
                 bool bAvailable = false;
@@ -377,10 +377,10 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 }
                 if (bAvailable == false)
                 {
-                    SettoNULL.Add(str);
+                    missingPeripherals.Add(str);
                 }
             }
-            this._ContentCamera = WMIQueryProcess.GetPeripheralData(SettoNULL, PeripheralType.Camera, "UC");
+            this._ContentCamera = WMIQueryProcess.GetPeripheralData(missingPeripherals, PeripheralType.Camera, "UC");
         }
 
         /// <summary>
@@ -391,7 +391,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         {
 
             List<PeripheralPNPData> _DefaultSpeaker = GetDefaultSpeaker();
-            List<string> SettoNULL = new List<string>();
+            List<string> missingPeripherals = new List<string>();
             foreach (string str in peripheral)
             {
                 bool bAvailable = false;
@@ -404,10 +404,10 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
                 }
                 if (bAvailable == false)
                 {
-                    SettoNULL.Add(str);
+                    missingPeripherals.Add(str);
                 }
             }
-            this._DefaultSpeaker = WMIQueryProcess.GetPeripheralData(SettoNULL, PeripheralType.Speaker, "UC");
+            this._DefaultSpeaker = WMIQueryProcess.GetPeripheralData(missingPeripherals, PeripheralType.Speaker, "UC");
         }
 
         

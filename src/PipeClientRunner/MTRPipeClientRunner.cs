@@ -80,13 +80,13 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
             }
 
             //Update MTR baseline
-            if (PeripheralsChangeEvent._ISettingsTracker == null)
+            if (PeripheralsChangeEvent.SettingsTracker == null)
             {
                 var baselineType = Baseline.BaselineType.UC;
                 if (bIsMTRConnected)
                     baselineType = Baseline.BaselineType.MTR;
 
-                PeripheralsChangeEvent._ISettingsTracker = PeripheralsChangeEvent.BaselineFactory.CreateSettingsTracker(baselineType);
+                PeripheralsChangeEvent.SettingsTracker = PeripheralsChangeEvent.BaselineFactory.CreateSettingsTracker(baselineType);
             }
             if (bIsMTRConnected)
                 PeripheralsChangeEvent.BaselineFactory.UpdateBaseline(_SubscribeResponse.response.data.currentState.settings);

@@ -32,7 +32,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
         public static readonly string EVENT_TYPE_CaaS = "CaaSEvent"; //identifies CaaS payload event.
         public static readonly string EVENT_TYPE_CaaSBASELINE = "CaaSBaseline"; //identifies baseline payload event.
 
-        internal static Response ConnectToTechpluseClient()
+        internal static Response ConnectToTechPulseClient()
         {
             try
             {
@@ -81,11 +81,11 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
             try
             {
                 //ensure connection.
-                if (ConnectToTechpluseClient().ToString() != AnalyticsResult.Success.ToString())
+                if (ConnectToTechPulseClient().ToString() != AnalyticsResult.Success.ToString())
                     return Response.Error;
 
                 LOG.Info("Signing in to TMAgent.");
-                // SignInToTMAgent calls ConnectToTechpluseClient again, which is a no-op once the
+                // SignInToTMAgent calls ConnectToTechPulseClient again, which is a no-op once the
                 // pipe is connected.
                 if (SignInToTMAgent().ToString() != AnalyticsResult.Success.ToString())
                     return Response.Error;
@@ -115,8 +115,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
         {
             try
             {
-                Response ConnectToTechpluseClient_result = ConnectToTechpluseClient();
-                if (ConnectToTechpluseClient_result != Response.Success)
+                Response ConnectToTechPulseClient_result = ConnectToTechPulseClient();
+                if (ConnectToTechPulseClient_result != Response.Success)
                     return Response.Error;
 
                 var result = _techPulsePipeClient.SignInToLHAgent();
@@ -136,8 +136,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
         /// </summary>
         public static bool SendLocalMessageToAgent(TMAgentLocalMessage TMAgentLocalMessage)
         {
-            Response ConnectToTechpluseClient_result = ConnectToTechpluseClient();
-            if (ConnectToTechpluseClient_result != Response.Success)
+            Response ConnectToTechPulseClient_result = ConnectToTechPulseClient();
+            if (ConnectToTechPulseClient_result != Response.Success)
                 return false;
 
             return _techPulsePipeClient.SendMessage(JsonConvert.SerializeObject(TMAgentLocalMessage));
@@ -168,36 +168,36 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
         public static bool SendEvent(PnPDeviceDataClass CaaS_event)
         {
             LOG.Info("SendEvent(): Begin.");
-            Event Event = new Event();
-            Event.EventType = EVENT_TYPE_CaaS;
-            Event.payloadData = JsonConvert.SerializeObject(CaaS_event);
-            Event.service_key = "com.hp/caasIncident/v1";
-            string SendEvent = Event.ToJson().ToString();
-            LOG.Info(SendEvent);
-            var result = _techPulsePipeClient.SendMessage(Event.ToJson());
+            Event caasEvent = new Event();
+            caasEvent.EventType = EVENT_TYPE_CaaS;
+            caasEvent.payloadData = JsonConvert.SerializeObject(CaaS_event);
+            caasEvent.service_key = "com.hp/caasIncident/v1";
+            string eventJson = caasEvent.ToJson().ToString();
+            LOG.Info(eventJson);
+            var result = _techPulsePipeClient.SendMessage(caasEvent.ToJson());
             if (result == false)
             {
                 // Events that fail to send are handed to SaveRTEntry. Baseline sends below have no
                 // such fallback.
-                EventProcessor.SaveRTEntry(Event);
+                EventProcessor.SaveRTEntry(caasEvent);
             }
-            LOG.Warn("Event payload sent to TM " + SendEvent + " ");
+            LOG.Warn("Event payload sent to TM " + eventJson + " ");
             return result;
         }
 
-        public static bool SendEvent(SettingTracker _ISettingsTracker)
+        public static bool SendEvent(SettingTracker settingsTracker)
         {
             LOG.Info("SendEvent(): Begin.");
-            Event Event = new Event();
-            Event.EventType = EVENT_TYPE_CaaS;
+            Event caasEvent = new Event();
+            caasEvent.EventType = EVENT_TYPE_CaaS;
             // The second assignment wins, so baseline payloads always go out as CaaSBaseline.
-            Event.EventType = EVENT_TYPE_CaaSBASELINE;
-            Event.payloadData = JsonConvert.SerializeObject(_ISettingsTracker);
-            Event.service_key = "com.hp/caasIncident/v1";
-            string SendEvent = Event.ToJson().ToString();
-            LOG.Info(SendEvent);
-            var result = _techPulsePipeClient.SendMessage(Event.ToJson());
-            LOG.Warn("Baseline payload sent to TM " + SendEvent + " ");
+            caasEvent.EventType = EVENT_TYPE_CaaSBASELINE;
+            caasEvent.payloadData = JsonConvert.SerializeObject(settingsTracker);
+            caasEvent.service_key = "com.hp/caasIncident/v1";
+            string eventJson = caasEvent.ToJson().ToString();
+            LOG.Info(eventJson);
+            var result = _techPulsePipeClient.SendMessage(caasEvent.ToJson());
+            LOG.Warn("Baseline payload sent to TM " + eventJson + " ");
             return result;
         }
 

@@ -23,7 +23,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties
         /// </summary>
         public static bool IsSliceModelSupported = false;
         /// <summary>
-        /// Current default device per PeripheralType, kept by UpdateDictonary. Shared by all
+        /// Current default device per PeripheralType, kept by UpdateDictionary. Shared by all
         /// callers as static state.
         /// </summary>
         public static Dictionary<PeripheralType, string> DefaultPeripherals= new Dictionary<PeripheralType, string>();
@@ -591,42 +591,42 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties
                 // render device below becomes the plain speaker.
                 if (_SubscribeResponse.response.data.currentState.settings.audioRenderCommunicationsDevice != null)
                 {
-                    UpdateDictonary(PeripheralType.ConfSpeaker, _SubscribeResponse.response.data.currentState.settings.audioRenderCommunicationsDevice);
+                    UpdateDictionary(PeripheralType.ConfSpeaker, _SubscribeResponse.response.data.currentState.settings.audioRenderCommunicationsDevice);
                 }
                 else
                 {
-                    UpdateDictonary(PeripheralType.ConfSpeaker, "");
+                    UpdateDictionary(PeripheralType.ConfSpeaker, "");
                 }
 
 
                 //Speaker device
                 if (_SubscribeResponse.response.data.currentState.settings.audioRenderDefaultDevice != null)
                 {
-                    UpdateDictonary(PeripheralType.Speaker, _SubscribeResponse.response.data.currentState.settings.audioRenderDefaultDevice);
+                    UpdateDictionary(PeripheralType.Speaker, _SubscribeResponse.response.data.currentState.settings.audioRenderDefaultDevice);
                 }
                 else
                 {
-                    UpdateDictonary(PeripheralType.Speaker, "");
+                    UpdateDictionary(PeripheralType.Speaker, "");
                 }
 
 
                 if (_SubscribeResponse.response.data.currentState.settings.audioCaptureCommunicationsDevice != null)
                 {
-                    UpdateDictonary(PeripheralType.Microphone, _SubscribeResponse.response.data.currentState.settings.audioCaptureCommunicationsDevice);
+                    UpdateDictionary(PeripheralType.Microphone, _SubscribeResponse.response.data.currentState.settings.audioCaptureCommunicationsDevice);
                 }
                 else
                 {
-                    UpdateDictonary(PeripheralType.Microphone, "");
+                    UpdateDictionary(PeripheralType.Microphone, "");
                 }
 
                 //Camera
                 if (_SubscribeResponse.response.data.currentState.settings.contentCameraId != null)
                 {
-                    UpdateDictonary(PeripheralType.Camera, _SubscribeResponse.response.data.currentState.settings.contentCameraId);
+                    UpdateDictionary(PeripheralType.Camera, _SubscribeResponse.response.data.currentState.settings.contentCameraId);
                 }
                 else
                 {
-                    UpdateDictonary(PeripheralType.Camera, "");
+                    UpdateDictionary(PeripheralType.Camera, "");
                     LOG.Error("Camera is not selected in the settings. Getting null values for camera.");
                 }
 
@@ -646,7 +646,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties
 
         /// <summary>
         /// A speaker is stored in both the Speaker and ConfSpeaker slots so the two agree.
-        /// UpdateDictonary catches its own errors, so this returns true even when nothing was
+        /// UpdateDictionary catches its own errors, so this returns true even when nothing was
         /// stored.
         /// </summary>
         public static bool SetPeripheralZoomRoomsBaseline(PeripheralType type, string sDeviceName)
@@ -654,11 +654,11 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties
             LOG.Info("SetPeripheralZoomRoomsBaseline : Begin");
             try
             {
-                UpdateDictonary(type, sDeviceName);
+                UpdateDictionary(type, sDeviceName);
 
                 if (type == PeripheralType.Speaker)
                 {
-                    UpdateDictonary(PeripheralType.ConfSpeaker, sDeviceName);
+                    UpdateDictionary(PeripheralType.ConfSpeaker, sDeviceName);
                 }
 
             }
@@ -676,7 +676,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties
         /// null peripheral is stored when the slot is new. When the slot already exists, the Equals
         /// call throws and the slot keeps its old value.
         /// </summary>
-        public static void UpdateDictonary(PeripheralType type, string peripheral)
+        public static void UpdateDictionary(PeripheralType type, string peripheral)
         {
             try
             {
@@ -700,7 +700,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties
             }
             catch(Exception e)
             {
-                LOG.Warn("Exception while UpdateDictonary : " + e.Message);
+                LOG.Warn("Exception while UpdateDictionary : " + e.Message);
             }
             
         }
@@ -1003,7 +1003,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties
         /// <summary>
         /// Only an explicit "CaaS.Baseline" true enables baseline. Unset or unreadable means false.
         /// </summary>
-        public static bool IsBaseineEnable()
+        public static bool IsBaselineEnabled()
         {
             bool isBaseline_By_Default = false;
             try

@@ -209,7 +209,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Utils
 
                 PeripheralsChangeEvent.LogCaaSDeviceType();
                 //sending baseline if it is enabled
-                if (Properties.SliceLoader.IsBaseineEnable())
+                if (Properties.SliceLoader.IsBaselineEnabled())
                 {
                     PeripheralsChangeEvent.SendBaseline();
                 }
@@ -351,10 +351,10 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Utils
                     // Any success resets the streak, so only five consecutive failures stop this
                     // timer.
                     MTR_Delta_Check_Failed_Count = 0;
-                    if (Properties.SliceLoader.IsBaseineEnable())
+                    if (Properties.SliceLoader.IsBaselineEnabled())
                     {
                         //Send delta changes to MTR
-                        if (!PeripheralsChangeEvent._ISettingsTracker.Equals(PeripheralsChangeEvent._ISettingsTrackerClone))
+                        if (!PeripheralsChangeEvent.SettingsTracker.Equals(PeripheralsChangeEvent.SettingsTrackerClone))
                         {
                             //Call Send Baseline
                             LOG.Info("On_MTRDeltaCheckerTimer() MTR Delta Found.");

@@ -42,11 +42,11 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
         /// <summary>
         /// object to handle Baseline json
         /// </summary>
-        public static SettingTracker _ISettingsTracker = null;
+        public static SettingTracker SettingsTracker = null;
         /// <summary>
         /// object to handle Baseline json
         /// </summary>
-        public static SettingTracker _ISettingsTrackerClone = null;
+        public static SettingTracker SettingsTrackerClone = null;
 
         private Win32PnPDeviceEventWatcher _deviceAddedWatcher = null;
         private Win32PnPDeviceEventWatcher _deviceRemovedWatcher = null;
@@ -199,11 +199,11 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
 
         private void InitialisePeripheralSlot()
         {
-            PeripheralInfo.UpdateDictonary(PeripheralType.Microphone, "Microphone (IXVEVO Bang & Olufsen Audio Module)");
-            PeripheralInfo.UpdateDictonary(PeripheralType.ConfSpeaker, "Speakers (IXVEVO Bang & Olufsen Audio Module)");
-            PeripheralInfo.UpdateDictonary(PeripheralType.Speaker, "Speakers (IXVEVO Elite Slice HD Audio)");
-            PeripheralInfo.UpdateDictonary(PeripheralType.Camera, "Microsoft LifeCam Studio");
-            PeripheralInfo.UpdateDictonary(PeripheralType.CenterOfRoomConsole, "Generic PnP Monitor");
+            PeripheralInfo.UpdateDictionary(PeripheralType.Microphone, "Microphone (IXVEVO Bang & Olufsen Audio Module)");
+            PeripheralInfo.UpdateDictionary(PeripheralType.ConfSpeaker, "Speakers (IXVEVO Bang & Olufsen Audio Module)");
+            PeripheralInfo.UpdateDictionary(PeripheralType.Speaker, "Speakers (IXVEVO Elite Slice HD Audio)");
+            PeripheralInfo.UpdateDictionary(PeripheralType.Camera, "Microsoft LifeCam Studio");
+            PeripheralInfo.UpdateDictionary(PeripheralType.CenterOfRoomConsole, "Generic PnP Monitor");
         }
 
         public void DefaultSlotInitializer() {
@@ -252,7 +252,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
                 }
                 LogCaaSDeviceType();
                 //BaselineCreation
-                if (SliceLoader.IsBaseineEnable()) {
+                if (SliceLoader.IsBaselineEnabled()) {
                     SendBaseline();     //Sending Baseline to HPAnalytics when WMI is register
                     if (!confTimer.bBaselineTimerON)
                         confTimer.StartBaselineTimer();
@@ -280,12 +280,12 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
                 if (BaselineFactory == null)
                     BaselineFactory = new SettingsTrackerFactory();
 
-                if (_ISettingsTracker == null) {
+                if (SettingsTracker == null) {
                     var settingsTrackerType = BaselineType.UC;
                     if (MTRPipeClientRunner.bIsMTRConnected) {
                         settingsTrackerType = BaselineType.MTR;
                     }
-                    _ISettingsTracker = BaselineFactory.CreateSettingsTracker(settingsTrackerType);
+                    SettingsTracker = BaselineFactory.CreateSettingsTracker(settingsTrackerType);
                 }
                 if (MTRPipeClientRunner.bIsMTRConnected) {
                     // Assumes the MTR subscribe response and all of its nested members are
@@ -307,22 +307,22 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
         /// </summary>
         public static void SendBaseline() {
             try {
-                if (_ISettingsTracker == null)
+                if (SettingsTracker == null)
                     CreateBaselineTracker();
 
                 // Replaces the tracker with the factory's current baseline, which may be null; in
                 // that case nothing is sent, and the clone is kept from the previous run.
-                _ISettingsTracker = BaselineFactory.GetBaseline();
+                SettingsTracker = BaselineFactory.GetBaseline();
                 //Don't change the order
-                if (_ISettingsTracker != null) {
+                if (SettingsTracker != null) {
                     // GeneratePayload returning false means the send failed, so the baseline is
                     // written as a local entry, but only when CaaS.SaveEntry is true.
-                    if (!EventPayloadCreator.GeneratePayload(_ISettingsTracker)) {
+                    if (!EventPayloadCreator.GeneratePayload(SettingsTracker)) {
                         Event baselineEvent = new Event();
                         try {
                             LOG.Debug("SaveRTEntry(): Begin.");
                             baselineEvent.EventType = TechPulsePipeClientRunner.EVENT_TYPE_CaaSBASELINE;
-                            baselineEvent.payloadData = JsonConvert.SerializeObject(_ISettingsTracker);
+                            baselineEvent.payloadData = JsonConvert.SerializeObject(SettingsTracker);
                             baselineEvent.service_key = "com.hp/caasIncident/v1";
                             string message = baselineEvent.ToJson().ToString();
                             if (!string.IsNullOrEmpty(message)) {
@@ -357,13 +357,13 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
         private static void CloneBaseline() {
             try
             {
-                if (_ISettingsTracker != null) {
-                    _ISettingsTrackerClone = BaselineFactory.CreateSettingsTracker(_ISettingsTracker.ApplicationName);
-                    _ISettingsTrackerClone._DefaultSpeaker.AddRange(_ISettingsTracker._DefaultSpeaker);
-                    _ISettingsTrackerClone._ContentCamera.AddRange(_ISettingsTracker._ContentCamera);
-                    _ISettingsTrackerClone._ConferenceMicrophone.AddRange(_ISettingsTracker._ConferenceMicrophone);
-                    _ISettingsTrackerClone._ConferenceSpeaker.AddRange(_ISettingsTracker._ConferenceSpeaker);
-                    _ISettingsTrackerClone._CenterOfRoomConsole.AddRange(_ISettingsTracker._CenterOfRoomConsole);
+                if (SettingsTracker != null) {
+                    SettingsTrackerClone = BaselineFactory.CreateSettingsTracker(SettingsTracker.ApplicationName);
+                    SettingsTrackerClone._DefaultSpeaker.AddRange(SettingsTracker._DefaultSpeaker);
+                    SettingsTrackerClone._ContentCamera.AddRange(SettingsTracker._ContentCamera);
+                    SettingsTrackerClone._ConferenceMicrophone.AddRange(SettingsTracker._ConferenceMicrophone);
+                    SettingsTrackerClone._ConferenceSpeaker.AddRange(SettingsTracker._ConferenceSpeaker);
+                    SettingsTrackerClone._CenterOfRoomConsole.AddRange(SettingsTracker._CenterOfRoomConsole);
                 }
             }
             catch (Exception ex)
@@ -440,7 +440,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
         /// <param name="e"></param>
         private void DeviceInsertedEvent(object sender, EventArrivedEventArgs e)
         {
-            EventProcessor GetNotificationEvent = new EventProcessor();
+            EventProcessor eventProcessor = new EventProcessor();
             try
             {
                 ManagementBaseObject DeviceMsg = GetDeviceMsg(e.NewEvent);
@@ -450,15 +450,14 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
 
                 string sPeripheralName = DeviceMsg.GetPropertyValue("Name")?.ToString();
                 string devicePnpId = DeviceMsg.GetPropertyValue("DeviceID")?.ToString();
-                PeripheralType PeripheralType = PeripheralType.NotListed;
 
                 // The name or the PnP id may be null when WMI does not supply them; the factory
                 // receives them unchanged.
-                PeripheralType = BaselineFactory.IsPeripheralListed(sPeripheralName, PeripheralStatus.detected, devicePnpId);
-                if (PeripheralType.NotListed != PeripheralType)
+                PeripheralType peripheralType = BaselineFactory.IsPeripheralListed(sPeripheralName, PeripheralStatus.detected, devicePnpId);
+                if (PeripheralType.NotListed != peripheralType)
                 {
-                    LOG.Info("WMI started for Inserted of peripheral : " + sPeripheralName + " with type :" + PeripheralType.ToString());
-                    GetNotificationEvent.ProcessWMIResult(DeviceMsg, PeripheralStatus.detected, PeripheralType);                }
+                    LOG.Info("WMI started for Inserted of peripheral : " + sPeripheralName + " with type :" + peripheralType.ToString());
+                    eventProcessor.ProcessWMIResult(DeviceMsg, PeripheralStatus.detected, peripheralType);                }
             }
             catch (System.Exception ex)
             {
@@ -473,7 +472,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
         /// <param name="e"></param>
         private void DeviceRemovedEvent(object sender, EventArrivedEventArgs e)
         {
-            EventProcessor GetNotificationEvent = new EventProcessor();
+            EventProcessor eventProcessor = new EventProcessor();
             try
             {
                 ManagementBaseObject DeviceMsg = GetDeviceMsg(e.NewEvent);
@@ -483,14 +482,13 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
 
                 string sPeripheralName = DeviceMsg.GetPropertyValue("Name")?.ToString();
                 string devicePnpId = DeviceMsg.GetPropertyValue("DeviceID")?.ToString();
-                PeripheralType PeripheralType = PeripheralType.NotListed;
                 // Removals are matched against the baseline using the missing status.
-                PeripheralType = BaselineFactory.IsPeripheralListed(sPeripheralName, PeripheralStatus.missing, devicePnpId);
+                PeripheralType peripheralType = BaselineFactory.IsPeripheralListed(sPeripheralName, PeripheralStatus.missing, devicePnpId);
 
-                if (PeripheralType.NotListed != PeripheralType)
+                if (PeripheralType.NotListed != peripheralType)
                 {
-                    LOG.Info("WMI started for Removed of peripheral : " + sPeripheralName + " with type :" + PeripheralType.ToString());
-                    GetNotificationEvent.ProcessWMIResult(DeviceMsg, PeripheralStatus.missing, PeripheralType);                }
+                    LOG.Info("WMI started for Removed of peripheral : " + sPeripheralName + " with type :" + peripheralType.ToString());
+                    eventProcessor.ProcessWMIResult(DeviceMsg, PeripheralStatus.missing, peripheralType);                }
             }
             catch (Exception ex)
             {
@@ -505,7 +503,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
         /// <param name="e"></param>
         private void DeviceModifiedEvent(object sender, EventArrivedEventArgs e)
         {
-            EventProcessor GetNotificationEvent = new EventProcessor();
+            EventProcessor eventProcessor = new EventProcessor();
             try
             {
                 ManagementBaseObject DeviceMsg = GetDeviceMsg(e.NewEvent);
@@ -514,14 +512,13 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
                 LOG.Info("DevicePnPID of modified device: " + DeviceMsg.GetPropertyValue("DeviceID")?.ToString());
                 string sPeripheralName = DeviceMsg.GetPropertyValue("Name")?.ToString();
                 string devicePnpId = DeviceMsg.GetPropertyValue("DeviceID")?.ToString();
-                PeripheralType PeripheralType = PeripheralType.NotListed;
                 // Modifications are reported as the error status when the device is listed.
-                PeripheralType = BaselineFactory.IsPeripheralListed(sPeripheralName, PeripheralStatus.error, devicePnpId);
+                PeripheralType peripheralType = BaselineFactory.IsPeripheralListed(sPeripheralName, PeripheralStatus.error, devicePnpId);
 
-                if (PeripheralType.NotListed != PeripheralType)
+                if (PeripheralType.NotListed != peripheralType)
                 {
-                    LOG.Info("WMI started for Modify of peripheral : " + sPeripheralName + " with type :" + PeripheralType.ToString());
-                    GetNotificationEvent.ProcessWMIResult(DeviceMsg, PeripheralStatus.error, PeripheralType);                }
+                    LOG.Info("WMI started for Modify of peripheral : " + sPeripheralName + " with type :" + peripheralType.ToString());
+                    eventProcessor.ProcessWMIResult(DeviceMsg, PeripheralStatus.error, peripheralType);                }
             }
             catch (Exception ex)
             {
@@ -532,11 +529,11 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
         /// <summary>
         /// Extract records from WMI evenr
         /// </summary>
-        /// <param name="v"></param>
+        /// <param name="wmiEvent"></param>
         /// <returns></returns>
-        private ManagementBaseObject GetDeviceMsg(ManagementBaseObject v)
+        private ManagementBaseObject GetDeviceMsg(ManagementBaseObject wmiEvent)
         {
-            ManagementBaseObject targetinstance = (ManagementBaseObject)v["TargetInstance"];
+            ManagementBaseObject targetinstance = (ManagementBaseObject)wmiEvent["TargetInstance"];
             PropertyData ClassGUID = targetinstance.Properties["ClassGuid"];
             return targetinstance;
         }
@@ -545,7 +542,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
         {
             // Throws if no tracker exists yet; Start calls this after the tracker is created and
             // inside its try block.
-            LOG.Debug("CaaS Device Type is " + _ISettingsTracker.ApplicationType);
+            LOG.Debug("CaaS Device Type is " + SettingsTracker.ApplicationType);
         }
 
     }

@@ -26,8 +26,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
 
         }
        
-        //GEt Parant id using device id
-        public static string GetParantIDUsingDeviceIDWMI(string DeviceID)
+        //GEt Parent id using device id
+        public static string GetParentIDUsingDeviceIDWMI(string DeviceID)
         {
             // The DeviceID is inserted as-is. PnP IDs contain backslashes, so the caller must pass
             // a value that is already valid inside a WQL quoted string.

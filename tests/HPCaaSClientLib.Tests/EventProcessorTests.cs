@@ -64,7 +64,7 @@ namespace HPCaaSClientLib.Tests
                 env.Configure(null);
                 PeripheralsChangeEvent.SendBaseline();
                 Assert.Contains("\"event_type\":\"CaaSBaseline\"", env.SavedEntries);
-                Assert.NotNull(PeripheralsChangeEvent._ISettingsTrackerClone);
+                Assert.NotNull(PeripheralsChangeEvent.SettingsTrackerClone);
             }
         }
 

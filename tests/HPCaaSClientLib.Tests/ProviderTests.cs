@@ -300,7 +300,7 @@ namespace HPCaaSClientLib.Tests
 
                 MTRPipeClientRunner.UpdateMTRBaseline();
 
-                var baseline = PeripheralsChangeEvent._ISettingsTracker;
+                var baseline = PeripheralsChangeEvent.SettingsTracker;
                 Assert.Equal("MTR", baseline.ApplicationType);
                 Assert.Equal(new[] { Microphone }, baseline._ConferenceMicrophone.Select(d => d.DeviceName));
                 Assert.Equal(new[] { Speaker }, baseline._ConferenceSpeaker.Select(d => d.DeviceName));

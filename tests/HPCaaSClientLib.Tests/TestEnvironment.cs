@@ -43,8 +43,8 @@ namespace HPCaaSClientLib.Tests
 
             PeripheralsChangeEvent.confTimer.StopBaselineTimer();
             PeripheralsChangeEvent.BaselineFactory = null;
-            PeripheralsChangeEvent._ISettingsTracker = null;
-            PeripheralsChangeEvent._ISettingsTrackerClone = null;
+            PeripheralsChangeEvent.SettingsTracker = null;
+            PeripheralsChangeEvent.SettingsTrackerClone = null;
             MTRPipeClientRunner.bIsMTRConnected = false;
             MTRPipeClientRunner._SubscribeResponse = null;
             EventProcessor.ParentIds.Clear();

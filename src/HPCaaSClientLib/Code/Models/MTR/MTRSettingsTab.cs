@@ -15,11 +15,10 @@ namespace HPCaaSClientLib.Code.Models.MTR
         public bool zoomMeetingsEnabled { get; set; }
 
         /// <summary>
-        /// Serialized as "teamsMeetingsEnabled" regardless of the property name; renaming the
-        /// attribute changes the JSON key consumers read.
+        /// Defaults to true; renaming the attribute changes the JSON key consumers read.
         /// </summary>
         [JsonProperty("teamsMeetingsEnabled")]
-        public bool appVersion { get; set; } = true;
+        public bool teamsMeetingsEnabled { get; set; } = true;
 
         [JsonProperty("thirdPartyMeetingGuestName")]
         public string thirdPartyMeetingGuestName { get; set; }
