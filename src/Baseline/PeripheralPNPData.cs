@@ -251,7 +251,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Baseline
                         var ConfigManagerErrorCode = objResultSet.ReadInt("ConfigManagerErrorCode");
                         // Lowercased for comparison. A null Status stays null and so fails the
                         // "ok" test below.
-                        string status =objResultSet.ReadString("Status")?.ToString().ToLower();
+                        string status =objResultSet.ReadString("Status")?.ToLower();
                         var deviceStatus = PeripheralStatus.detected;
 
                         // For example, code 0 with Status "OK" is detected. Any positive code, or
@@ -273,7 +273,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Baseline
                             PnPDeviceClass = objResultSet.ReadString("PNPClass"),
                             DeviceService = objResultSet.ReadString("Service"),
                             DeviceConfigurationError = objResultSet.ReadInt("ConfigManagerErrorCode"),
-                            DeviceStatus = objResultSet.ReadString("Status")?.ToString().ToLower(),
+                            DeviceStatus = objResultSet.ReadString("Status")?.ToLower(),
                             ParentPnPID = EventProcessor.GetParentPNPID(devicePnpId),
                             ClassGuid = objResultSet.ReadString("ClassGuid")
                         };

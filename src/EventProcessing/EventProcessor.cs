@@ -109,7 +109,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.EventProcessing
                             DevicePnPID = providerData.ReadString("DeviceID"),
                             DeviceService = providerData.ReadString("Service"),
                             DeviceConfigurationError = providerData.ReadInt("ConfigManagerErrorCode"),
-                            DeviceStatus = providerData.ReadString("Status")?.ToString().ToLower(),
+                            DeviceStatus = providerData.ReadString("Status")?.ToLower(),
                             HardwareID = hardwareID,
                             Manufacturer = providerData.ReadString("Manufacturer"),
                             PnPDeviceClass = pnpclass,
@@ -188,7 +188,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.EventProcessing
                     var ids = (String[])device["HardwareID"];
                     // Throws when HardwareID is null or empty, and the outer catch then returns
                     // false.
-                    pnpDeviceData.HardwareID = ids[0].ToString();
+                    pnpDeviceData.HardwareID = ids[0];
                     pnpDeviceData.PnPDeviceClass = device.GetPropertyValue("PnpClass")?.ToString();
                     if (ParentIds.ContainsKey(pnpDeviceData.DevicePnPID))
                     {
@@ -244,8 +244,6 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.EventProcessing
                             service_key = "com.hp/caasIncident/v1"
                         };
 
-                        event1.ToJson().ToString();
-
                         // Save the PnP event to file in case of a connection issue
                         SaveRTEntry(event1);
 
@@ -291,7 +289,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.EventProcessing
                 levent.service_key = "com.hp/caasIncident/v1";
 
                 //Journaling the event object to be saved into file
-                var json = levent.ToJson().ToString();
+                var json = levent.ToJson();
 
                 if (!string.IsNullOrEmpty(json))
                 {
@@ -328,7 +326,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.EventProcessing
                     }
                     else
                     {
-                        LOG.Warn("payload restored and sent to TM " + PnPevent.ToJson().ToString() + " ");
+                        LOG.Warn("payload restored and sent to TM " + PnPevent.ToJson() + " ");
                     }
                 }
                 catch (Exception e)
@@ -482,9 +480,5 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.EventProcessing
 
             return rval;
         }
-    }
-
-    class List<T1, T2>
-    {
     }
 }

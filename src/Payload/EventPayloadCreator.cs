@@ -29,7 +29,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Payload
                 if (!TechPulsePipeClientRunner.IsRunning())
                 {
                     //If connection failed
-                    if (TechPulsePipeClientRunner.GenerateConnectionForEvent().ToString() != AnalyticsResult.Success.ToString())
+                    if (TechPulsePipeClientRunner.GenerateConnectionForEvent() != Response.Success)
                     {
                         _retryTimer.StartTimer();
                         return false;
@@ -66,7 +66,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Payload
                 if (!TechPulsePipeClientRunner.IsRunning())
                 {
                     //If connection failed
-                    if (TechPulsePipeClientRunner.GenerateConnectionForEvent().ToString() != AnalyticsResult.Success.ToString())
+                    if (TechPulsePipeClientRunner.GenerateConnectionForEvent() != Response.Success)
                     {
                         _retryTimer.StartTimer();
                         return false;

@@ -26,7 +26,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         public List<PeripheralPNPData> _ContentCamera { get; set; }
         [JsonProperty("5")]
         public List<PeripheralPNPData> _CenterOfRoomConsole { get; set; }
-        public abstract IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Baseline.BaselineType ApplicationName { get; set; }
+        public abstract BaselineType ApplicationName { get; set; }
         public abstract string ApplicationType { get; set; }
         public abstract List<PeripheralPNPData> GetCenterOfRoomConsole();
         public abstract List<PeripheralPNPData> GetConferenceMicrophone();

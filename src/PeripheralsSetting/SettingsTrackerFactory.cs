@@ -68,7 +68,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         /// </summary>
         /// <param name="_Response">The _ response.</param>
         /// <returns></returns>
-        public bool UpdateBaseline(global::HPCaaSClientLib.Code.Models.MTR.MTRSettingsTab _Response)
+        public bool UpdateBaseline(MTRSettingsTab _Response)
         {
             try
             {
@@ -253,7 +253,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
         /// <param name="status">The detection status.</param>
         /// <param name="devicePNPId">The device PnP id.</param>
         /// <returns></returns>
-        public IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties.PeripheralType IsPeripheralListed(string PeripheralName,PeripheralStatus status,string devicePNPId)
+        public PeripheralType IsPeripheralListed(string PeripheralName,PeripheralStatus status,string devicePNPId)
         {
             LOG.Debug("IsPeripheralLIsted -Begin");
 

@@ -56,7 +56,6 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PeripheralsSetting
 
                 // The return value is ignored here. The switch below reads the fields directly.
                 GetPeripherals(type);
-                List<string> peripherals = new List<string>();
 
                
                 List<PeripheralPNPData> data = WMIQueryProcess.GetPeripheralData(peripheral, type,"UC");

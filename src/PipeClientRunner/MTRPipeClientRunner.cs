@@ -363,8 +363,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
         /// </summary>
         public static bool ReceivedMessageFromMTRPipe(string arg)
         {
-            string Command = arg;
-            LOG.Warn("ReceivedMessageFromMTRPipe  :" + Command);
+            LOG.Warn("ReceivedMessageFromMTRPipe  :" + arg);
             return true;
         }
 
@@ -402,10 +401,6 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
                 RegisterMessage = "{\"id\":\"84372699373731\",\"request\": \"Register\",\"parameters\": {\"name\": \"OEM_ConfAgent\",\"version\": 0}}";
 
                 LOG.Info("RegisterMessage: " + RegisterMessage + ".");
-                if (MTRpipeClient == null)
-                {
-                    LOG.Info("MTRpipeClient is null.");
-                }
                 if (MTRpipeClient == null)
                 {
                     LOG.Info("MTRpipeClient is null.");

@@ -81,13 +81,13 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
             try
             {
                 //ensure connection.
-                if (ConnectToTechPulseClient().ToString() != AnalyticsResult.Success.ToString())
+                if (ConnectToTechPulseClient() != Response.Success)
                     return Response.Error;
 
                 LOG.Info("Signing in to TMAgent.");
                 // SignInToTMAgent calls ConnectToTechPulseClient again, which is a no-op once the
                 // pipe is connected.
-                if (SignInToTMAgent().ToString() != AnalyticsResult.Success.ToString())
+                if (SignInToTMAgent() != Response.Success)
                     return Response.Error;
                 return Response.Success;
             }
@@ -105,8 +105,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
         /// <returns></returns>
         public static bool ReceivedMessageFromAgent(string arg)
         {
-            string Command = arg;
-            LOG.Info("ReceivedMessageFromAgent :" + Command);
+            LOG.Info("ReceivedMessageFromAgent :" + arg);
 
             return true;
         }
@@ -115,8 +114,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
         {
             try
             {
-                Response ConnectToTechPulseClient_result = ConnectToTechPulseClient();
-                if (ConnectToTechPulseClient_result != Response.Success)
+                if (ConnectToTechPulseClient() != Response.Success)
                     return Response.Error;
 
                 var result = _techPulsePipeClient.SignInToLHAgent();
@@ -136,8 +134,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
         /// </summary>
         public static bool SendLocalMessageToAgent(TMAgentLocalMessage TMAgentLocalMessage)
         {
-            Response ConnectToTechPulseClient_result = ConnectToTechPulseClient();
-            if (ConnectToTechPulseClient_result != Response.Success)
+            if (ConnectToTechPulseClient() != Response.Success)
                 return false;
 
             return _techPulsePipeClient.SendMessage(JsonConvert.SerializeObject(TMAgentLocalMessage));
@@ -172,7 +169,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
             caasEvent.EventType = EVENT_TYPE_CaaS;
             caasEvent.payloadData = JsonConvert.SerializeObject(CaaS_event);
             caasEvent.service_key = "com.hp/caasIncident/v1";
-            string eventJson = caasEvent.ToJson().ToString();
+            string eventJson = caasEvent.ToJson();
             LOG.Info(eventJson);
             var result = _techPulsePipeClient.SendMessage(caasEvent.ToJson());
             if (result == false)
@@ -194,7 +191,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
             caasEvent.EventType = EVENT_TYPE_CaaSBASELINE;
             caasEvent.payloadData = JsonConvert.SerializeObject(settingsTracker);
             caasEvent.service_key = "com.hp/caasIncident/v1";
-            string eventJson = caasEvent.ToJson().ToString();
+            string eventJson = caasEvent.ToJson();
             LOG.Info(eventJson);
             var result = _techPulsePipeClient.SendMessage(caasEvent.ToJson());
             LOG.Warn("Baseline payload sent to TM " + eventJson + " ");

@@ -385,9 +385,6 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties
                 LOG.Warn("Peripheral Name : " + pnpClass);
 
                 string descriptionConfig = GetEnumDescription(PeripheralParameter.AudioEndpoint);
-                string microphoneIDConfig = GetEnumDescription(PeripheralParameter.MicrophoneDeviceID);
-                string speakerIDConfig = GetEnumDescription(PeripheralParameter.SpeakerDeviceID);
-                string monitorIDConfig = GetEnumDescription(PeripheralParameter.MonitorID);
                 string pnpClassConfig = ConfigValue("CaaS.CenterOfRoomDisplay.PNPClass");
                 if (pnpClassConfig == null)
                 {
@@ -475,9 +472,6 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Properties
                 //  Device ID
 
                 string descriptionConfig = GetEnumDescription(PeripheralParameter.AudioEndpoint);
-                string microphoneIDConfig = GetEnumDescription(PeripheralParameter.MicrophoneDeviceID);
-                string speakerIDConfig = GetEnumDescription(PeripheralParameter.SpeakerDeviceID);
-                string monitorIDConfig = GetEnumDescription(PeripheralParameter.MonitorID);
                 string pnpClassConfig = ConfigValue("CaaS.CenterOfRoomDisplay.PNPClass");
                 if (pnpClassConfig==null)
                 {

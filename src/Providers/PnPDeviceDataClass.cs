@@ -53,7 +53,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Providers
         public string ApplicationType { get; set; } = CaaSConstants.MTR_Application;
 
         [JsonProperty("PeripheralType")]
-        public int PeripheralType { get; set; } = 1;
+        public int PeripheralType { get; set; } = (int)Properties.PeripheralType.Microphone;
 
         [JsonProperty("DevicePnPID")]
         public string DevicePnPID

@@ -241,7 +241,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Utils
                 if (!TechPulsePipeClientRunner.IsRunning())
                 {
                     //If connection failed
-                    if (TechPulsePipeClientRunner.GenerateConnectionForEvent().ToString() != AnalyticsResult.Success.ToString())
+                    if (TechPulsePipeClientRunner.GenerateConnectionForEvent() != Response.Success)
                     {
                         LOG.Warn("TM is not connected.");
                         return;
@@ -252,8 +252,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Utils
                 if (TechPulsePipeClientRunner.IsRunning())
                 {
                     LOG.Warn("Connection restored processing the pending events.");
-                    List<Models.Events.Event> FailureEventsList = new List<Models.Events.Event>();
-                    FailureEventsList = EventProcessor.ProcessRealtimeEvents();
+                    List<Models.Events.Event> FailureEventsList = EventProcessor.ProcessRealtimeEvents();
                     if (FailureEventsList.Count > 0)
                     {
                         // Events that fail again are saved again so a later retry can pick them
@@ -401,7 +400,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.Utils
             if (!Convert.ToBoolean(MTRPipeClientRunner.MTRpipeClient?.IsConnected))
             {
                 //If connection failed
-                if (MTRPipeClientRunner.GenerateMTRConnectionForEvent().ToString() != AnalyticsResult.Success.ToString())
+                if (MTRPipeClientRunner.GenerateMTRConnectionForEvent() != Response.Success)
                 {
                     LOG.Warn("still MTR is not connected. Using default one.");
                     return;

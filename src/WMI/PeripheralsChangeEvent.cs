@@ -244,7 +244,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
 
                 //if MTR , Generate Connection will create / update MTR baseline / return true if baseline is updated
                 //if ( !isUpdatedMTR ) then it means UC baseline is PRIORITY
-                if (MTRPipeClientRunner.GenerateMTRConnectionForEvent() == 0 || MTRPipeClientRunner.bIsMTRConnected) {
+                if (MTRPipeClientRunner.GenerateMTRConnectionForEvent() == Response.Success || MTRPipeClientRunner.bIsMTRConnected) {
                     MTRPipeClientRunner.UpdateMTRBaseline();
                     LOG.Warn("This is a Microsoft Team Room supported Device. Configuration reader Timer needs to be start.");
                 } else {
@@ -324,7 +324,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.WMI
                             baselineEvent.EventType = TechPulsePipeClientRunner.EVENT_TYPE_CaaSBASELINE;
                             baselineEvent.payloadData = JsonConvert.SerializeObject(SettingsTracker);
                             baselineEvent.service_key = "com.hp/caasIncident/v1";
-                            string message = baselineEvent.ToJson().ToString();
+                            string message = baselineEvent.ToJson();
                             if (!string.IsNullOrEmpty(message)) {
                                 // A missing CaaS.SaveEntry setting counts as false.
                                 bool? saveEntryToggle = TaConfigurationFile.Instance.ReadBool("CaaS.SaveEntry");
