@@ -171,7 +171,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
             caasEvent.service_key = "com.hp/caasIncident/v1";
             string eventJson = caasEvent.ToJson();
             LOG.Info(eventJson);
-            var result = _techPulsePipeClient.SendMessage(caasEvent.ToJson());
+            var result = _techPulsePipeClient.SendMessage(eventJson);
             if (result == false)
             {
                 // Events that fail to send are handed to SaveRTEntry. Baseline sends below have no
@@ -193,7 +193,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.HPCaaSClientLib.PipeClientRunner
             caasEvent.service_key = "com.hp/caasIncident/v1";
             string eventJson = caasEvent.ToJson();
             LOG.Info(eventJson);
-            var result = _techPulsePipeClient.SendMessage(caasEvent.ToJson());
+            var result = _techPulsePipeClient.SendMessage(eventJson);
             LOG.Warn("Baseline payload sent to TM " + eventJson + " ");
             return result;
         }
